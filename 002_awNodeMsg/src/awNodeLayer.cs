@@ -41,7 +41,7 @@ namespace awNodeMsg
         }
         public ComSendBufDelegate ComSendBuf;
         public ComSendBufDelegate ComReceiveBuf;
-        public delegate void NodeMessageReceiveHandler(int srcNode, byte[] msgData, int msgDataCount);
+        public delegate void NodeMessageReceiveHandler(int srcNode, int dstNode, byte[] msgData, int msgDataCount);
         public event NodeMessageReceiveHandler OnReceive;
         private int fMyNodeAddr;
 
@@ -84,10 +84,10 @@ namespace awNodeMsg
                         Buffer.BlockCopy(fBufferInput, offset, fBufferInput, 0, fBufferCount - offset);
                         fBufferCount -= offset;
                         // A frame that failed the CRC or length check still consumes its bytes and
-                        // is still delivered, with source 0 and no data.
+                        // is still delivered, with source and destination 0 and no data.
                         if (OnReceive != null)
                         {
-                            OnReceive(msg.SrcAddr, msg.MsgData, msg.MsgDataCount);
+                            OnReceive(msg.SrcAddr, msg.DstAddr, msg.MsgData, msg.MsgDataCount);
                         }
                     }
                 }

@@ -74,6 +74,7 @@ namespace awNodeMsg
             set
             {
                 fNodeLayer.MyNodeAddr = value;
+                fNodeControlLayer.MyNodeAddr = value;
             }
         }
         public int ThreadWaitTimeout

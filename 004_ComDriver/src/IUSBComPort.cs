@@ -2,14 +2,6 @@ using System;
 
 namespace ComDriver
 {
-    // enum representing the status flags
-    public enum UsbPortStatusFlags
-    {
-        PortOpenAndWaiting,
-        DeviceConnected,
-        PortClosed
-    };
-
     // interface for the status flags
     public interface IUsbComPortStatus: IPortStatus
     {

@@ -1,10 +1,5 @@
 namespace ComDriver
 {
-    /// <summary>
-    /// Raised for device arrival, removal and search results without passing data.
-    /// </summary>
-    public delegate void DeviceStateEvent();
-
     public interface IUSBPortGeneric
     {
         void ApplyLineConfig();

@@ -48,7 +48,9 @@ namespace ComDriver
 		}
 
 		public USBComPort(IUsbComPortSettings settings) : this()
-		{}
+		{
+			Settings = settings;
+		}
 
 		#endregion
 		

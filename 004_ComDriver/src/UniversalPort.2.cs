@@ -10,22 +10,6 @@ using Handshake = System.IO.Ports.Handshake;
 namespace ComDriver
 {
     /// <summary>
-    /// Universal Port Protocol enum.
-    /// </summary>
-    public enum UniversalPortProtocol
-    {
-        /// <summary>
-        /// Numbering starts at 1, so a fresh settings object, whose Protocol is 0, matches no named
-        /// protocol.
-        /// </summary>
-        Serial = 1,
-        LanTcpClient = 2,
-        LanTcpServer = 3,
-        LanUdp = 4,
-        UsbAsCom = 5
-    }
-
-    /// <summary>
     /// Universal Port protocol list item. Describes protocols in a .NET enum friendly way.
     /// </summary>
     public class UniversalPortProtocolListItem
@@ -36,8 +20,8 @@ namespace ComDriver
 
         public override string ToString()
         {
-            // Protocol must be a named member, or GetField returns null. None of the members shown
-            // carry a Description, so the member name is returned.
+            // Protocol must be a named member, or GetField returns null. A member's Description is
+            // shown, or its name when it has none.
             DescriptionAttribute[] attributes = (DescriptionAttribute[])typeof(UniversalPortProtocol).GetField(Protocol.ToString()).GetCustomAttributes(typeof(DescriptionAttribute), false);
             return attributes.Length > 0 ? attributes[0].Description : Protocol.ToString();
         }

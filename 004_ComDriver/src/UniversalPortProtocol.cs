@@ -21,6 +21,9 @@ namespace ComDriver
         TcpServer = 4,
 
         [System.ComponentModel.Description("USB")]
-        Usb = 5
+        Usb = 5,
+
+        [System.ComponentModel.Description("Auto detect")]
+        AutoDetect = 6
     }
 }

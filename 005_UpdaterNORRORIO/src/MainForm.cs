@@ -73,8 +73,8 @@ namespace UpdaterNORRORIO
             UpdateProcess.OnDeviceId += new UpdaterNORRORIOCore.DeviceIdHandler(DeviceIDHandler);
 
             // Only serial and TCP links are offered in port setup.
-            SetupDeviceForm.AddToProtocolsList(ComDriver.UniversalPortProtocol.PROTOCOL_RS232);
-            SetupDeviceForm.AddToProtocolsList(ComDriver.UniversalPortProtocol.PROTOCOL_TCP);
+            SetupDeviceForm.AddToProtocolsList(ComDriver.UniversalPortProtocol.RS232);
+            SetupDeviceForm.AddToProtocolsList(ComDriver.UniversalPortProtocol.TcpClient);
             
             try
             {

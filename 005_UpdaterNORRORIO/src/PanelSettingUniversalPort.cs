@@ -426,20 +426,20 @@ namespace UpdaterNORRORIO
 						panel_SettingsRS232.Visible = true;
 						panel_SettingsRS232.BringToFront();
 						break;
-					case ComDriver.UniversalPortProtocol.UDP:
+					case ComDriver.UniversalPortProtocol.Udp:
 						panel_SettingsUDP.Visible = true;
 						panel_SettingsUDP.BringToFront();
-						this.fCurSettings.Protocol = ComDriver.UniversalPortProtocol.UDP;
+						this.fCurSettings.Protocol = ComDriver.UniversalPortProtocol.Udp;
 						break;
-					case ComDriver.UniversalPortProtocol.TCPClient:
+					case ComDriver.UniversalPortProtocol.TcpClient:
 						panel_SettingsTCPClient.Visible = true;
 						panel_SettingsTCPClient.BringToFront();
-						this.fCurSettings.Protocol = ComDriver.UniversalPortProtocol.TCPClient;
+						this.fCurSettings.Protocol = ComDriver.UniversalPortProtocol.TcpClient;
 						break;
-					case ComDriver.UniversalPortProtocol.TCPServer:
+					case ComDriver.UniversalPortProtocol.TcpServer:
 						panel_SettingsTCPServer.Visible = true;
 						panel_SettingsTCPServer.BringToFront();
-						this.fCurSettings.Protocol = ComDriver.UniversalPortProtocol.TCPServer;
+						this.fCurSettings.Protocol = ComDriver.UniversalPortProtocol.TcpServer;
 						break;
 					case ComDriver.UniversalPortProtocol.AutoDetect:
 						this.fCurSettings.Protocol = ComDriver.UniversalPortProtocol.AutoDetect;

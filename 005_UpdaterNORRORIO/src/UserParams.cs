@@ -61,7 +61,7 @@ namespace UpdaterNORRORIO
             {
                 throw new UserParamsLoadException(filename);
             }
-            UserParams temp = XMLSerDes<UserParams>.Load(filename, XMLFileType.Plain);// Deserialize temp from the file
+            UserParams temp = XMLSerDes<UserParams>.Load(filename, XMLFileType.Document);// Deserialize temp from the file
             // Only the port settings are copied from the loaded object. The clone keeps this
             // instance from sharing a settings object with the temporary one, so later edits here
             // stay local.
@@ -71,7 +71,7 @@ namespace UpdaterNORRORIO
 
         public void SaveToXml(string filename)
         {
-            XMLSerDes<UserParams>.Save(this, filename, XMLFileType.Plain);
+            XMLSerDes<UserParams>.Save(this, filename, XMLFileType.Document);
         }
     }
 }

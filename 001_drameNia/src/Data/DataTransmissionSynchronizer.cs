@@ -125,9 +125,8 @@ namespace drameNia.Data
         {
             lock (fBufferLock)
             {
-                // The condition i <= fAsyncSendCount sends up to one more packet than the count,
-                // e.g. 11 for a count of 10.
-                for (int i=0;fDataFifo.Any() && i <= fAsyncSendCount;i++)
+                // At most fAsyncSendCount packets a batch.
+                for (int i=0;fDataFifo.Any() && i < fAsyncSendCount;i++)
                 {
                     SendDirect(fDataFifo.Dequeue());
                 }

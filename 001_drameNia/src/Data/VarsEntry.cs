@@ -186,7 +186,7 @@ namespace drameNia.Data
                 {
                     if (x != null)
                     {
-                        data += x.ToQueryString();
+                        data += x.ToResponseString();
                     }
                 }
             }

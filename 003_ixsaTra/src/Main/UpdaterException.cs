@@ -197,8 +197,8 @@ namespace ixsaTra.Main
             if (ex.InnerException != null)
                 return GetMessage(ex.InnerException);
 
-            // Last resort: the exception's own framework message.
-            return ex.Message;
+            // Not recognised: an empty string, so the caller can try its own table.
+            return String.Empty;
         }
 
         public static String GetMessage(System.Exception ex)

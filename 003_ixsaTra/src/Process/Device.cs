@@ -4,11 +4,21 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.IO;
 using ixsaTra.Global;
-using UC = drameNia.LogTools;
 using GlobalDefinitions;
 
 namespace ixsaTra.Process
 {
+    class DeviceLoadException : Exception
+    {
+        private String fFileName;
+        public String FileName { get { return fFileName; } }
+
+        public DeviceLoadException(String file)
+        {
+            fFileName = file;
+        }
+    }
+
     /// <summary>
     /// Device description read from and written to XML: its name, nodes and compatible device
     /// types. The ID list, device ID and options are runtime state marked XmlIgnore and are never

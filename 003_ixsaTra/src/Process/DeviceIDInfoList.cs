@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 using System.IO;
 using ixsaTra.Main;
 using ixsaTra.Process;
-using UC = drameNia.LogTools;
 using GlobalDefinitions;
 
 namespace ixsaTra.Process

@@ -99,6 +99,80 @@ namespace ixsaTra.Process
         {
         }
     }
+    class GestProgFileLoadException : Exception
+    {
+        public string Filename;
+        public GestProgFileLoadException(string filename)
+        {
+            Filename = filename;
+        }
+    }
+    class GestProgMappingException : Exception
+    {
+        public string Filename;
+        public GestProgMappingException(string filename)
+        {
+            Filename = filename;
+        }
+    }
+    class GestProgFileEmptyException : Exception
+    {
+        public string Filename;
+        public GestProgFileEmptyException(string filename)
+        {
+            Filename = filename;
+        }
+    }
+    class GestProgChecksumErrorException : Exception
+    {
+        public string Filename;
+        public GestProgChecksumErrorException(string filename)
+        {
+            Filename = filename;
+        }
+    }
+    class GestProgTransmitionException : Exception
+    {
+        public GestProgTransmitionException()
+        {
+        }
+    }
+    class GestProgErasingException : Exception
+    {
+        public GestProgErasingException()
+        {
+        }
+    }
+    class GestProgInvalidResponseException : Exception
+    {
+        public GestProgInvalidResponseException()
+        {
+        }
+    }
+    class GestProgProgramException : Exception
+    {
+        public GestProgProgramException()
+        {
+        }
+    }
+    class GestProgUnknownResponseException : Exception
+    {
+        public GestProgUnknownResponseException()
+        {
+        }
+    }
+    class GestProgRevisionErrorException : Exception
+    {
+        public GestProgRevisionErrorException()
+        {
+        }
+    }
+    class GestProgUpdateFailureErrorException : Exception
+    {
+        public GestProgUpdateFailureErrorException()
+        {
+        }
+    }
     abstract class GestProg
     {
         public delegate void MessageEvent(GestProgInfoMessage msgInfo);

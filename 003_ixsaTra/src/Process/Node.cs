@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using System.Xml.Serialization;
-using ixsaTra.UtilityTools;
-using UC = drameNia.LogTools;
 using GlobalDefinitions;
 
 namespace ixsaTra.Process

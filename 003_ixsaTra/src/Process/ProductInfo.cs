@@ -236,7 +236,7 @@ namespace ixsaTra.Process
             {
                 throw new ProductInfoLoadException(filename);
             }
-            loaded = XMLSerDes<ProductInfo>.Load(filename, XMLFileType.XML);
+            loaded = XMLSerDes<ProductInfo>.Load(filename, XMLFileType.Document);
             fProductName = loaded.fProductName;
             fCompanyName = loaded.fCompanyName;
             fIDFile = loaded.fIDFile;
@@ -260,7 +260,7 @@ namespace ixsaTra.Process
 
         public void SaveToXml(String filename)
         {
-            XMLSerDes<ProductInfo>.Save(this, filename, XMLFileType.XML);
+            XMLSerDes<ProductInfo>.Save(this, filename, XMLFileType.Document);
         }
 
     }

@@ -337,7 +337,7 @@ namespace ixsaTra.Process
                                     // instruction and this is reported as invalid.
                                     fGestProcInst.Instruction = fTmpInst;
                                     fGestProcInst.Process();
-                                    if (fGestProcInst.IsBusy())
+                                    if (fGestProcInst.Busy)
                                     {
                                         State = ScriptProcessorState.sPROCESS;
                                     }
@@ -357,9 +357,9 @@ namespace ixsaTra.Process
                         // The handler is polled once per call until it is no longer busy; failure
                         // returns from the section instead of ending the script.
                         fGestProcInst.Process();
-                        if (fGestProcInst.IsBusy() == false)
+                        if (fGestProcInst.Busy == false)
                         {
-                            if (fGestProcInst.IsSuccess())
+                            if (fGestProcInst.Success)
                             {
                                 State = ScriptProcessorState.sSTEP_INST;
                             }
@@ -455,6 +455,54 @@ namespace ixsaTra.Process
                 // exit sets it to 100. This runs on the process's reader threads.
                 ProcProgress += ((100 - ProcProgress) / 4);
             }
+        }
+    }
+
+    class ScriptProcessorInvalidInstructionException : Exception
+    {
+        private String fFileName;
+        private String fSection;
+        private int fInstNum;
+
+        public String FileName { get { return fFileName; } }
+        public String Section { get { return fSection; } }
+        public int InstNum { get { return fInstNum; } }
+
+        public ScriptProcessorInvalidInstructionException(String fileName, String section, int instNum)
+        {
+            fFileName = fileName;
+            fSection = section;
+            fInstNum = instNum;
+        }
+    }
+
+    class ScriptProcessorInvalidOperandException : Exception
+    {
+        private String fFileName;
+        private String fSection;
+        private int fInstNum;
+
+        public String FileName { get { return fFileName; } }
+        public String Section { get { return fSection; } }
+        public int InstNum { get { return fInstNum; } }
+
+        public ScriptProcessorInvalidOperandException(String fileName, String section, int instNum)
+        {
+            fFileName = fileName;
+            fSection = section;
+            fInstNum = instNum;
+        }
+    }
+
+    class ScriptProcessorInvalidProcessException : Exception
+    {
+        private String fFileName;
+
+        public String FileName { get { return fFileName; } }
+
+        public ScriptProcessorInvalidProcessException(String fileName)
+        {
+            fFileName = fileName;
         }
     }
 }

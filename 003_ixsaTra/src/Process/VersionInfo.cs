@@ -70,7 +70,7 @@ namespace ixsaTra.Process
 
             // Copies are taken so that this instance shares nothing with the deserialized
             // temporary object. The existing list object is reused rather than replaced.
-            VersionInfo info = drameNia.Xml.XMLSerDes<VersionInfo>.Load(filename, drameNia.Xml.XMLFileType.PublicXml);
+            VersionInfo info = drameNia.Xml.XMLSerDes<VersionInfo>.Load(filename, drameNia.Xml.XMLFileType.Document);
 
             fUpdateVersion = info.fUpdateVersion.Clone();
             fUpdateDate = info.fUpdateDate;
@@ -83,7 +83,7 @@ namespace ixsaTra.Process
 
         public void SaveToXml(String filename)
         {
-            drameNia.Xml.XMLSerDes<VersionInfo>.Save(this, filename, drameNia.Xml.XMLFileType.PublicXml);
+            drameNia.Xml.XMLSerDes<VersionInfo>.Save(this, filename, drameNia.Xml.XMLFileType.Document);
         }
     }
 }
