@@ -145,8 +145,11 @@ namespace ixsaTra.Process
                 Drain();
                 SelectMsgDestBroadcast();
                 SendCommand(new awIntelHexCmd(welreTia.UPDATER_CMD_ACK_SYNC, 0, NO_DATA, 0));
-                InitReceiveCmd(1);
-                if (WaitReplies(fParameters.BootLoaderTimeout) && CountCmdType(welreTia.UPDATER_CMD_ACK_SYNC) > 0)
+                // Every node hears the broadcast: their answers are all taken in, so none comes
+                // late to the next command.
+                InitReceiveCmd(fDeviceDecr.Nodes.Count);
+                WaitReplies(fParameters.BootLoaderTimeout);
+                if (CountCmdType(welreTia.UPDATER_CMD_ACK_SYNC) > 0)
                 {
                     Success = true;
                     yield break;
