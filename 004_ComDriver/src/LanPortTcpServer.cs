@@ -156,7 +156,7 @@ namespace ComDriver
 
             if(fHandlersList.Count > 0)
 			{
-                foreach (Socket t in fHandlersList)
+                foreach (Socket t in fHandlersList.ToArray())
                 {
                     DisconnectHandler(t);
                 }

@@ -33,7 +33,7 @@ namespace DeviceStandIn
         private const string REBOOT_ANSWER = "CTupd4275830784\n";
 
         private static List<StandInNode> fNodes = new List<StandInNode>();
-        private static Stream fStream;
+        private static volatile Stream fStream;
 
         static int Main(string[] args)
         {
@@ -63,23 +63,24 @@ namespace DeviceStandIn
             Console.WriteLine("listening on 127.0.0.1:{0}, {1} nodes", args[0], fNodes.Count);
             while (true)
             {
-                using (TcpClient client = listener.AcceptTcpClient())
-                {
-                    fStream = client.GetStream();
-                    Serve();
-                }
+                TcpClient client = listener.AcceptTcpClient();
+                new System.Threading.Thread(() => { using (client) Serve(client.GetStream()); }) { IsBackground = true }.Start();
             }
         }
 
-        private static void Serve()
+        /// <summary>
+        /// Each connection is served on its own thread; the nodes answer on the one that spoke last.
+        /// </summary>
+        private static void Serve(Stream stream)
         {
             byte[] buffer = new byte[4096];
             StringBuilder text = new StringBuilder();
             int count;
             try
             {
-                while ((count = fStream.Read(buffer, 0, buffer.Length)) > 0)
+                while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
                 {
+                    fStream = stream;
                     text.Append(Encoding.ASCII.GetString(buffer, 0, count));
                     if (text.ToString().Contains(REBOOT_LINE))
                     {
@@ -90,8 +91,11 @@ namespace DeviceStandIn
                     }
                     if (text.Length > REBOOT_LINE.Length)
                         text.Remove(0, text.Length - REBOOT_LINE.Length);
-                    foreach (StandInNode node in fNodes)
-                        node.Link.DataReceiveDevice(buffer, count);
+                    lock (fNodes)
+                    {
+                        foreach (StandInNode node in fNodes)
+                            node.Link.DataReceiveDevice(buffer, count);
+                    }
                 }
             }
             catch (IOException) { }
