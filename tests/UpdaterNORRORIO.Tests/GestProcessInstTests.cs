@@ -190,10 +190,16 @@ public class GestProcessInstTests
         string dir = Helpers.TempDir();
         string nodes = Path.Combine(dir, "nodes.txt");
         File.WriteAllLines(nodes, new[] { "16 16=00DEAD00" });
+        File.WriteAllLines(Path.Combine(dir, "text.hex"), new[] { "firmware" });
+        File.WriteAllLines(Path.Combine(dir, "sum.hex"), new[] { ":0100000001FF" });
+        File.WriteAllLines(Path.Combine(dir, "empty.hex"), new[] { ":00000001FF" });
         var cases = new (string Line, Type Expected)[]
         {
             ("Ig=", typeof(GestProgBlackListedIDException)),
             ("Th=missing.hex", typeof(GestProgFileLoadException)),
+            ("Th=text.hex", typeof(GestProgMappingException)),
+            ("Th=sum.hex", typeof(GestProgChecksumErrorException)),
+            ("Th=empty.hex", typeof(GestProgFileEmptyException)),
             ("Dq=", typeof(GestProgNoDevCallBackException)),
             ("Ds=7", typeof(GestProgNotSupportedDeviceException)),
             ("Sn=NOPE", typeof(GestProgNodeErrorException)),

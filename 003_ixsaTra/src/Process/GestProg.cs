@@ -99,36 +99,39 @@ namespace ixsaTra.Process
         {
         }
     }
-    class GestProgFileLoadException : Exception
+    /// <summary>
+    /// A fault in a firmware file, with its name.
+    /// </summary>
+    abstract class GestProgFileException : Exception
     {
         public string Filename;
-        public GestProgFileLoadException(string filename)
+        protected GestProgFileException(string filename)
         {
             Filename = filename;
         }
     }
-    class GestProgMappingException : Exception
+    class GestProgFileLoadException : GestProgFileException
     {
-        public string Filename;
-        public GestProgMappingException(string filename)
+        public GestProgFileLoadException(string filename) : base(filename)
         {
-            Filename = filename;
         }
     }
-    class GestProgFileEmptyException : Exception
+    class GestProgMappingException : GestProgFileException
     {
-        public string Filename;
-        public GestProgFileEmptyException(string filename)
+        public GestProgMappingException(string filename) : base(filename)
         {
-            Filename = filename;
         }
     }
-    class GestProgChecksumErrorException : Exception
+    class GestProgFileEmptyException : GestProgFileException
     {
-        public string Filename;
-        public GestProgChecksumErrorException(string filename)
+        public GestProgFileEmptyException(string filename) : base(filename)
         {
-            Filename = filename;
+        }
+    }
+    class GestProgChecksumErrorException : GestProgFileException
+    {
+        public GestProgChecksumErrorException(string filename) : base(filename)
+        {
         }
     }
     class GestProgTransmitionException : Exception

@@ -458,7 +458,10 @@ namespace ixsaTra.Process
         }
     }
 
-    class ScriptProcessorInvalidInstructionException : Exception
+    /// <summary>
+    /// A fault at one step of a script: its file, section and 1-based step.
+    /// </summary>
+    abstract class ScriptProcessorStepException : Exception
     {
         private String fFileName;
         private String fSection;
@@ -468,7 +471,7 @@ namespace ixsaTra.Process
         public String Section { get { return fSection; } }
         public int InstNum { get { return fInstNum; } }
 
-        public ScriptProcessorInvalidInstructionException(String fileName, String section, int instNum)
+        protected ScriptProcessorStepException(String fileName, String section, int instNum)
         {
             fFileName = fileName;
             fSection = section;
@@ -476,21 +479,19 @@ namespace ixsaTra.Process
         }
     }
 
-    class ScriptProcessorInvalidOperandException : Exception
+    class ScriptProcessorInvalidInstructionException : ScriptProcessorStepException
     {
-        private String fFileName;
-        private String fSection;
-        private int fInstNum;
-
-        public String FileName { get { return fFileName; } }
-        public String Section { get { return fSection; } }
-        public int InstNum { get { return fInstNum; } }
-
-        public ScriptProcessorInvalidOperandException(String fileName, String section, int instNum)
+        public ScriptProcessorInvalidInstructionException(String fileName, String section, int instNum)
+            : base(fileName, section, instNum)
         {
-            fFileName = fileName;
-            fSection = section;
-            fInstNum = instNum;
+        }
+    }
+
+    class ScriptProcessorInvalidOperandException : ScriptProcessorStepException
+    {
+        public ScriptProcessorInvalidOperandException(String fileName, String section, int instNum)
+            : base(fileName, section, instNum)
+        {
         }
     }
 
