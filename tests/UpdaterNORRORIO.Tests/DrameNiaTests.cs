@@ -52,7 +52,7 @@ public class DrameNiaTests
         sender.Send(1);
         sender.Send(2);
         sender.Send(3);
-        Thread.Sleep(400);
+        Thread.Sleep(600);
         sender.Receive(0);
         sender.Send(4);
 
@@ -70,10 +70,9 @@ public class DrameNiaTests
             synchronizer.Send(i);
         Assert.Single(sent);
 
-        Thread.Sleep(450);
+        Assert.True(Helpers.WaitFor(() => { lock (sent) return sent.Count >= 4; }));
         lock (sent) Assert.Equal(new[] { 0, 1, 2, 3 }, sent);
-        Thread.Sleep(600);
-        lock (sent) Assert.Equal(8, sent.Count);
+        Assert.True(Helpers.WaitFor(() => { lock (sent) return sent.Count == 8; }));
     }
 
     [Fact]
