@@ -382,14 +382,10 @@ namespace ixsaTra.Process
                 List<string> answer;
                 do
                 {
-                    Drain();
                     SelectDest();
-                    SendCommand(records[i]);
-                    InitReceiveCmd();
                     try
                     {
-                        while (!ReceiveCmd()) { }
-                        answer = CheckReplies(welreTia.UPDATER_CMD_ACK, null);
+                        answer = SendAndCheck(records[i], welreTia.UPDATER_CMD_ACK, null);
                         if (answer == null && ++nbNack > maxNack)
                             throw recordNack();
                     }
@@ -482,8 +478,13 @@ namespace ixsaTra.Process
 
         private List<string> SendAndCheck(byte type, UInt32 addr, byte[] data, byte expected, Func<Exception> nack)
         {
+            return SendAndCheck(new awIntelHexCmd(type, addr, data, (byte)data.Length), expected, nack);
+        }
+
+        private List<string> SendAndCheck(awIntelHexCmd cmd, byte expected, Func<Exception> nack)
+        {
             Drain();
-            SendCommand(new awIntelHexCmd(type, addr, data, (byte)data.Length));
+            SendCommand(cmd);
             InitReceiveCmd(GetMsgDestAddr() < awNodeMsg.awNodeLayer.MULTICAST_ADDRESS ? 1 : fDeviceDecr.Nodes.GetNbSelectedNode());
             while (!ReceiveCmd()) { }
             return CheckReplies(expected, nack);
