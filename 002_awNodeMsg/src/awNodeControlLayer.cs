@@ -139,7 +139,7 @@ namespace awNodeMsg
         {
             lock (fPendingList)
             {
-                PendingMsg msg = fPendingList.Find(m => m.DstNode == srcNode);
+                PendingMsg msg = fPendingList.Find(m => m.DstNode == srcNode && m.AckCount < m.NbAck);
                 if (msg != null)
                 {
                     msg.AckCount++;

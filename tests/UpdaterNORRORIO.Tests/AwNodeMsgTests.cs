@@ -44,20 +44,32 @@ public class AwNodeMsgTests
         Assert.False(a.GetMessage(out src, out payload, out size));
     }
 
+    /// <summary>
+    /// Both messages are sent before the worker's first pass, so the first one, already acked,
+    /// still waits in the list when the second one's ack comes.
+    /// </summary>
     [Fact]
-    public void AckedMessageReportsSuccess()
+    public void AckedMessagesAreSentOnceAndReportSuccess()
     {
+        int sent = 0;
         var (a, b) = Wire();
+        var received = new List<byte>();
+        a.SendDataToComHandler += (data, count) => Interlocked.Increment(ref sent);
+        b.OnReceiveMsg += (src, data, count) => received.Add(data[0]);
         a.NbMsgAck = 1;
         a.MsgTimeout = 100;
+        a.NbRetry = 3;
+        var outcomes = new List<bool>();
+        var done = new CountdownEvent(2);
+
+        a.SendMessage(2, new byte[] { 1 }, 1, (id, ok) => { lock (outcomes) outcomes.Add(ok); done.Signal(); });
+        a.SendMessage(2, new byte[] { 2 }, 1, (id, ok) => { lock (outcomes) outcomes.Add(ok); done.Signal(); });
         a.StartProcess();
-        var outcome = new ManualResetEventSlim();
-        bool success = false;
 
-        a.SendMessage(2, new byte[] { 1, 2, 3 }, 3, (id, ok) => { success = ok; outcome.Set(); });
-
-        Assert.True(outcome.Wait(2000));
-        Assert.True(success);
+        Assert.True(done.Wait(2000));
+        Assert.Equal(new[] { true, true }, outcomes);
+        Assert.Equal(2, sent);
+        Assert.Equal(new byte[] { 1, 2 }, received);
         a.StopProcess();
     }
 
