@@ -188,7 +188,14 @@ namespace ComDriver
         private void CallbackClose(IAsyncResult ar)
         {
             Socket client = (Socket) ar.AsyncState;
-            client.EndDisconnect(ar);
+            try
+            {
+                client.EndDisconnect(ar);
+            }
+            catch (ObjectDisposedException)
+            {
+                // The disconnect ended the pending receive, and ReadCallback closed the socket first.
+            }
 
             if (client.Equals(fDeviceSocket))
             {
