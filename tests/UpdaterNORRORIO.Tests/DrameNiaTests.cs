@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Threading;
+using System.Reflection;
 using drameNia.Data;
 using drameNia.FormProperties;
 using drameNia.Utils;
@@ -52,7 +52,8 @@ public class DrameNiaTests
         sender.Send(1);
         sender.Send(2);
         sender.Send(3);
-        Thread.Sleep(600);
+        var queue = (System.Collections.ICollection)typeof(SynchronizedSender<int, int>).GetField("fDataFifo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sender);
+        Assert.True(Helpers.WaitFor(() => queue.Count == 0));
         sender.Receive(0);
         sender.Send(4);
 
