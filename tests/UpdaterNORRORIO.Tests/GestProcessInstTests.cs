@@ -73,6 +73,8 @@ public class GestProcessInstTests
     private class Peer : IDisposable
     {
         private readonly TcpListener fListener = new TcpListener(IPAddress.Loopback, 0);
+        private readonly awNodeMsgInterface fNode = new awNodeMsgInterface { MyNodeAddr = 16 };
+        private int fSrc;
         public int Port;
 
         public Peer(Func<awIntelHexCmd, byte?> rule)
@@ -85,28 +87,35 @@ public class GestProcessInstTests
                 {
                     using (Socket socket = fListener.AcceptSocket())
                     {
-                        var node = new awNodeMsgInterface { MyNodeAddr = 16 };
-                        node.SendDataToComHandler += (data, count) => socket.Send(data, count, SocketFlags.None);
-                        node.OnReceiveMsg += (src, data, count) =>
+                        fNode.SendDataToComHandler += (data, count) => socket.Send(data, count, SocketFlags.None);
+                        fNode.OnReceiveMsg += (src, data, count) =>
                         {
                             var cmd = new awIntelHexCmd();
                             awIntelHex.IntelHexCmdDecode(data, count, ref cmd);
+                            fSrc = src;
                             byte? answer = rule(cmd);
-                            if (answer == null)
-                                return;
-                            byte[] bytes = new byte[0];
-                            int size = 0;
-                            awIntelHex.IntelHexCmdEncode(new awIntelHexCmd(answer.Value, 0, new byte[0], 0), ref bytes, ref size);
-                            node.SendMessage(src, bytes, size);
+                            if (answer != null)
+                                Answer(answer.Value);
                         };
                         byte[] buffer = new byte[4096];
                         int read;
                         while ((read = socket.Receive(buffer)) > 0)
-                            node.DataReceiveDevice(buffer, read);
+                            fNode.DataReceiveDevice(buffer, read);
                     }
                 }
                 catch (Exception) { }
             }) { IsBackground = true }.Start();
+        }
+
+        /// <summary>
+        /// Sends a record of the given type to the last sender.
+        /// </summary>
+        public void Answer(byte type)
+        {
+            byte[] bytes = new byte[0];
+            int size = 0;
+            awIntelHex.IntelHexCmdEncode(new awIntelHexCmd(type, 0, new byte[0], 0), ref bytes, ref size);
+            fNode.SendMessage(fSrc, bytes, size);
         }
 
         public void Dispose()
@@ -249,6 +258,34 @@ public class GestProcessInstTests
         {
             Assert.IsType<GestProgBootLoaderTimeoutException>(updater.Run(script));
             Assert.IsType<GestProgBootCmdTimeoutException>(updater.Run(selected));
+        }
+    }
+
+    [Fact]
+    public void LateSyncAnswerIsNotTakenAsTheNextReply()
+    {
+        // The first ACK_SYNC answer comes half a BootLoaderTimeout after the second try ended;
+        // the peer holds the reply to the first query after the sync until then.
+        const int timeout = 500;
+        string script = IxsaTraTests.WriteScript(Helpers.TempDir(), "late", "xml", ("MAIN", new[] { "%a=", "Sn=MAIN", "Kg=", "Ug=", "Rg=" }));
+        var lateSent = new ManualResetEvent(false);
+        int syncs = 0;
+        Peer peer = null;
+        using (peer = new Peer(cmd =>
+        {
+            if (cmd.CmdType != welreTia.UPDATER_CMD_ACK_SYNC)
+            {
+                lateSent.WaitOne(4 * timeout);
+                return cmd.CmdType;
+            }
+            if (++syncs == 2)
+                new Thread(() => { Thread.Sleep(3 * timeout / 2); peer.Answer(welreTia.UPDATER_CMD_ACK_SYNC); lateSent.Set(); }) { IsBackground = true }.Start();
+            return syncs == 1 ? (byte?)null : welreTia.UPDATER_CMD_ACK_SYNC;
+        }))
+        using (var updater = new Updater(peer.Port, product => product.BootLoaderTimeout = timeout))
+        {
+            Assert.Null(updater.Run(script));
+            Assert.Equal(2, syncs);
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Threading;
 using ixsaTra.DevCom;
 using ixsaTra.Global;
 using drameNia.Time;
@@ -151,6 +152,13 @@ namespace ixsaTra.Process
                 WaitReplies(fParameters.BootLoaderTimeout);
                 if (CountCmdType(welreTia.UPDATER_CMD_ACK_SYNC) > 0)
                 {
+                    // After more than one broadcast, the answers still owed to the others are let
+                    // in and dropped.
+                    if (i > 0)
+                    {
+                        Thread.Sleep(fParameters.BootLoaderTimeout);
+                        Drain();
+                    }
                     Success = true;
                     yield break;
                 }
