@@ -53,11 +53,23 @@ static class Helpers
         public Child(string fileName, string arguments)
         {
             fProcess = new Process { StartInfo = new ProcessStartInfo(fileName, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true } };
-            fProcess.OutputDataReceived += (s, e) => { if (e.Data != null) lock (Lines) Lines.Add(e.Data); };
-            fProcess.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (Lines) Lines.Add(e.Data); };
             fProcess.Start();
-            fProcess.BeginOutputReadLine();
-            fProcess.BeginErrorReadLine();
+            Read(fProcess.StandardOutput);
+            Read(fProcess.StandardError);
+        }
+
+        /// <summary>
+        /// On a thread of its own: Mono's BeginOutputReadLine holds a pool thread per stream, and
+        /// the pool then comes late to the links' socket callbacks, so acks come after TimeoutSend.
+        /// </summary>
+        private void Read(StreamReader reader)
+        {
+            new Thread(() =>
+            {
+                string line;
+                while ((line = reader.ReadLine()) != null)
+                    lock (Lines) Lines.Add(line);
+            }) { IsBackground = true }.Start();
         }
 
         public bool WaitLine(Func<string, bool> match, int timeoutMs = 10000)
