@@ -143,11 +143,13 @@ public class DrameNiaTests
     public void EventLogFileWritesTextAndCsv()
     {
         var entry = new EventLogEntry("disk full", EventLogEntry.EntryLevel.Error);
+        var next = new EventLogEntry("retry", EventLogEntry.EntryLevel.Information);
         var file = new EventLogFile();
         file.EntryList.Add(entry);
+        file.EntryList.Add(next);
 
-        Assert.Equal("[" + entry.Time + "] Error: disk full", file.ToText());
-        Assert.Equal("\"" + entry.Time + "\",\"Error\",\"disk full\"\r\n", file.ToCsv());
+        Assert.Equal("[" + entry.Time + "] Error: disk full\r\n[" + next.Time + "] Information: retry\r\n", file.ToText());
+        Assert.Equal("\"" + entry.Time + "\",\"Error\",\"disk full\"\r\n\"" + next.Time + "\",\"Information\",\"retry\"\r\n", file.ToCsv());
     }
 
     [Fact]

@@ -33,11 +33,12 @@ namespace drameNia.Data
         }
 
         /// <summary>
-        /// One CSV row: time, sent and received, each in double quotes, ended by CRLF.
+        /// One CSV row: time, sent and received, each in double quotes (a quote inside is doubled),
+        /// ended by CRLF.
         /// </summary>
         public string ToCsvLine()
         {
-            return "\"" + Time + "\",\"" + Sent + "\",\"" + Received + "\"\r\n";
+            return "\"" + Time + "\",\"" + ("" + Sent).Replace("\"", "\"\"") + "\",\"" + ("" + Received).Replace("\"", "\"\"") + "\"\r\n";
         }
     }
 

@@ -68,14 +68,14 @@ namespace drameNia.Data
         public EventLogFile() { }
 
         /// <summary>
-        /// Entries are appended with no separator between them.
+        /// One entry a line, each ended by CRLF like the CSV rows.
         /// </summary>
         public string ToText()
         {
             var text = new StringBuilder();
             foreach (EventLogEntry item in EntryList)
             {
-                text.Append(item.ToString());
+                text.Append(item.ToString() + "\r\n");
             }
 
             return text.ToString();
@@ -92,11 +92,12 @@ namespace drameNia.Data
         }       
 
         /// <summary>
-        /// One CSV row: time, level and message, each in double quotes, ended by CRLF.
+        /// One CSV row: time, level and message, each in double quotes (a quote inside is doubled),
+        /// ended by CRLF.
         /// </summary>
         private string EntryToCsvLine(EventLogEntry entry)
         {
-            return "\"" + entry.Time.ToString() + "\",\"" + entry.Level.ToString() + "\",\"" + entry.Message + "\"\r\n";
+            return "\"" + entry.Time.ToString() + "\",\"" + entry.Level.ToString() + "\",\"" + ("" + entry.Message).Replace("\"", "\"\"") + "\"\r\n";
         }
     }
 }

@@ -132,7 +132,7 @@ namespace drameNia.Data
                     return iValue;
                 }
             }
-            throw new Exception(ToString() + ": Cannot typecast from " + fData.GetType().ToString() + " to " + typeof(uint).ToString() + ".");
+            throw new Exception(ToString() + ": Cannot typecast from " + fDataType + " to " + typeof(uint).ToString() + ".");
         }
 
         /// <summary>
@@ -150,7 +150,7 @@ namespace drameNia.Data
                 return ToString();
             }
 
-            throw new Exception(ToString() + ": Cannot typecast from " + fData.GetType().ToString() + " to " + returnType.ToString() + ".");
+            throw new Exception(ToString() + ": Cannot typecast from " + fDataType + " to " + returnType.ToString() + ".");
         }
 
         /// <summary>
