@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using ixsaTra.DevCom;
 using ixsaTra.Global;
 using ixsaTra.Main;
@@ -94,6 +95,22 @@ public class IxsaTraTests
     }
 
     [Fact]
+    public async Task ProcessRunsInItsProgramFolderWithItsInputClosed()
+    {
+        string dir = Helpers.TempDir();
+        Directory.CreateDirectory(Path.Combine(dir, "tools"));
+        File.WriteAllText(Path.Combine(dir, "tools", "marker"), string.Empty);
+        string main = WriteScript(dir, "main", "xml", ("MAIN", new[] { "Xp=tools/test,-f marker", "Xp=cat", "Xm=100" }));
+        var progress = new List<int>();
+
+        var run = Task.Run(() => RunScript(OfflineProcessor(new List<string>(), progress), main));
+
+        Assert.Same(run, await Task.WhenAny(run, Task.Delay(20000)));
+        Assert.Null(await run);
+        Assert.Equal(new[] { 100 }, progress);
+    }
+
+    [Fact]
     public void ScriptFileFaultsAreReported()
     {
         string dir = Helpers.TempDir();
@@ -144,7 +161,9 @@ public class IxsaTraTests
         device2.DeviceID = "00DEAD00";
         Assert.True(device2.BlackListedID);
         device2.DeviceID = "00A1B2C3";
-        Assert.Equal((false, 3), (device2.BlackListedID, device2.ValidOption));
+        Assert.Equal((true, false, 3), (device2.ValidID, device2.BlackListedID, device2.ValidOption));
+        device2.DeviceID = "00FFFF00";
+        Assert.False(device2.ValidID);
         Assert.Equal("1.02.00", version2.UpdateVersion.GetVersion());
         Assert.Equal("10200", version2.CompVersionList[0].CompVersionVarValue);
         Assert.Throws<DeviceLoadException>(() => device2.LoadFromXml(Path.Combine(dir, "none.xml")));
@@ -181,6 +200,8 @@ public class IxsaTraTests
         fromHex.SetHexStrVersion("0A0B0C00");
         Assert.Equal("10.11.12", fromHex.GetVersion());
         Assert.True(beta == new awVersion(1, 2, 3, true));
+        Assert.False(beta == null);
+        Assert.True(null != beta);
         Assert.Equal("0.00.00", new awVersion("none").GetVersion());
     }
 
@@ -199,6 +220,7 @@ public class IxsaTraTests
         var decoded = new awIntelHexCmd();
         Assert.True(awIntelHex.IntelHexCmdDecode(binary, count, ref decoded));
         Assert.True(decoded == record);
+        Assert.Contains(record, new HashSet<awIntelHexCmd> { decoded });
 
         var wrong = new awIntelHexCmd();
         Assert.True(awIntelHex.IntelHexStrCmdDecode(line.Substring(0, line.Length - 2) + "41", ref wrong));

@@ -165,7 +165,8 @@ namespace ixsaTra.Global
 
         public override int GetHashCode()
         {
-            return fAddress.GetHashCode() ^ fCmdType.GetHashCode() ^ fData.GetHashCode() ^ fDataSize.GetHashCode() ^ fChecksum.GetHashCode();
+            // The data buffer is left out: == compares its contents, and the checksum covers them.
+            return fAddress.GetHashCode() ^ fCmdType.GetHashCode() ^ fDataSize.GetHashCode() ^ fChecksum.GetHashCode();
         }
 
         // Вычислияет контрольную сумму пакета.

@@ -126,6 +126,10 @@ namespace ixsaTra.Global
         
         public static bool operator == (awVersion x, awVersion y)
         {
+            if (ReferenceEquals(x, null) || ReferenceEquals(y, null))
+            {
+                return ReferenceEquals(x, y);
+            }
             if (x.MajorVersion == y.MajorVersion &&
                 x.MinorVersion == y.MinorVersion &&
                 x.BuildVersion == y.BuildVersion &&

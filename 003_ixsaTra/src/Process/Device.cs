@@ -109,22 +109,23 @@ namespace ixsaTra.Process
             {
                 return fDeviceID;
             }
-            // Setting the ID re-evaluates validity against the joined ID list. The ID is always
-            // marked valid here, and a blacklist flag or option is taken only from the first
-            // exact, case-sensitive match.
+            // Setting the ID re-evaluates validity against the joined ID list. Only the first
+            // exact, case-sensitive match makes the ID valid and gives its blacklist flag and
+            // option.
             set
             {
                 fDeviceID = value;
 
-                // If no entry matches, the device stays valid and not blacklisted, and ValidOption
+                // If no entry matches, the ID is not valid and not blacklisted, and ValidOption
                 // keeps the value left by an earlier lookup, not zero.
-                fValidID = true;
+                fValidID = false;
                 fBlackListedID = false;
                 // Throws if the ID list was set to null through the constructor or JoinIDList.
                 foreach (DeviceIDInfo IDInfo in fIDList.InfoList)
                 {
                     if (IDInfo.DeviceID == fDeviceID)
                     {
+                        fValidID = true;
                         fBlackListedID = IDInfo.BlackListed;
                         fValidOption = IDInfo.Option;
 

@@ -194,7 +194,9 @@ namespace ixsaTra.Process
             string instStr = string.Empty;
             string[] splitStr = null;
 
-            string pattern = @"(\W*\D+)\d*\s*=(.*)";
+            // The code part is lazy, so it ends at the first equals sign and an operand may hold
+            // others.
+            string pattern = @"(\W*\D+?)\d*\s*=(.*)";
             splitStr = Regex.Split(str, pattern);
 
             if (splitStr.Length > 1)

@@ -224,7 +224,7 @@ namespace ixsaTra.Process
             clone.fDeviceComSettings = new List<NamedUniversalPortSettings>();
             foreach (NamedUniversalPortSettings namedComSettings in this.fDeviceComSettings)
             {
-                clone.fDeviceComSettings.Add(namedComSettings);
+                clone.fDeviceComSettings.Add((NamedUniversalPortSettings)namedComSettings.Clone());
             }
             return clone;
         }

@@ -285,11 +285,10 @@ namespace ixsaTra.Process
                                             try
                                             {
                                                 ProcProgress = 0;
-                                                // The working directory joins the script directory
-                                                // and the program's relative directory with no
-                                                // separator in between, so a program path like
-                                                // "bin\\tool.exe" depends on that concatenation.
-                                                tmpProcessStart.WorkingDirectory = Path.GetDirectoryName(Stack.GetCurrentSection().FileName) + Path.GetDirectoryName(tmpProcFileName);
+                                                // The working directory is the program's relative
+                                                // directory under the script directory, so
+                                                // "bin\\tool.exe" runs in <script dir>\bin.
+                                                tmpProcessStart.WorkingDirectory = Path.Combine(Path.GetDirectoryName(Stack.GetCurrentSection().FileName), Path.GetDirectoryName(tmpProcFileName));
                                                 tmpProcessStart.FileName = Path.GetFileName(tmpProcFileName);
                                                 tmpProcessStart.Arguments = tmpProcArgs;
                                                 // Output is redirected without a shell so each
@@ -307,6 +306,9 @@ namespace ixsaTra.Process
                                                 extProc.ErrorDataReceived += new DataReceivedEventHandler(ExtProcOutputHandler);
 
                                                 extProc.Start();
+                                                // Nothing is written to the program, so its input
+                                                // ends at once instead of leaving it waiting.
+                                                extProc.StandardInput.Close();
                                                 extProc.BeginOutputReadLine();
                                                 extProc.BeginErrorReadLine();
 
@@ -421,6 +423,7 @@ namespace ixsaTra.Process
                         {
                             State = ScriptProcessorState.sRETURN;
                         }
+                        extProc.Dispose();
                         break;
                     case ScriptProcessorState.sEND:
                         SetFinished();
@@ -452,8 +455,12 @@ namespace ixsaTra.Process
             {
                 // Each non-empty output line closes a quarter of the remaining gap to 100 using
                 // integer math: 0, 25, 43, 57... so it tends toward 100 but stays below it until
-                // exit sets it to 100. This runs on the process's reader threads.
-                ProcProgress += ((100 - ProcProgress) / 4);
+                // exit sets it to 100. This runs on the process's two reader threads, which take
+                // turns through the lock.
+                lock (sendingProcess)
+                {
+                    ProcProgress += ((100 - ProcProgress) / 4);
+                }
             }
         }
     }
