@@ -76,7 +76,9 @@ namespace ComDriver
 			try
 			{
                 // A bad setting or a missing port throws here and reports Closed. Unlike Close,
-                // this path does not raise OnClose.
+                // this path does not raise OnClose. A port already open is closed first, since
+                // its settings cannot change while open.
+                if (fSerialPort.IsOpen) fSerialPort.Close();
                 LoadSettings();
 				fSerialPort.Open();
 				NotifyStatusChange(ComPortStatusFlags.Open);
@@ -159,7 +161,8 @@ namespace ComDriver
 			if(dataSize <= 0) return; // If connection is lost mono framework somehow fires empty receive event.
 
 			byte[] buffer = new byte[dataSize];
-		    fSerialPort.Read(buffer, 0, dataSize);
+		    // Only the bytes Read really gave are handed on.
+		    dataSize = fSerialPort.Read(buffer, 0, dataSize);
 
 			if(OnReceive != null)
 			{

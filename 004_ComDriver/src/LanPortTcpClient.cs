@@ -117,6 +117,8 @@ namespace ComDriver
       }
       catch
       {
+        // A socket that failed to start connecting is released.
+        if (fDeviceSocket != null) fDeviceSocket.Close();
         NotifyStatusChange(LanPortTcpClientStatusFlags.Closed);
       }
     }
@@ -143,6 +145,8 @@ namespace ComDriver
         }
         else
         {
+          // The socket that failed to connect is released.
+          socket.Close();
           NotifyStatusChange(LanPortTcpClientStatusFlags.ConnectionTimeout);
         }
       }
@@ -157,11 +161,12 @@ namespace ComDriver
     public void Close()
     {
       // For a connected socket, Closed and OnClose are raised later by CallbackClose. Otherwise
-      // they are raised at once.
-      if (fDeviceSocket.Connected == true)
+      // the socket, if Open made one, is released and they are raised at once.
+      if (fDeviceSocket != null && fDeviceSocket.Connected == true)
         fDeviceSocket.BeginDisconnect(false, CallbackClose, fDeviceSocket);
       else
       {
+        if (fDeviceSocket != null) fDeviceSocket.Close();
         NotifyStatusChange(LanPortTcpClientStatusFlags.Closed);
         OnCloseEvent();
       }
@@ -171,7 +176,16 @@ namespace ComDriver
     private void CallbackClose(IAsyncResult ar)
     {
       Socket socket = (Socket)ar.AsyncState;
-      socket.EndDisconnect(ar);
+      try
+      {
+        socket.EndDisconnect(ar);
+      }
+      catch
+      {
+        // The connection was reset or the socket closed while disconnecting.
+      }
+      // The disconnected socket is released.
+      socket.Close();
 
       // A disconnect that completes for a socket other than fDeviceSocket raises nothing.
       if (socket.Equals(fDeviceSocket))
@@ -183,8 +197,8 @@ namespace ComDriver
 
     public void Send(byte[] data, int dataSize, object args)
     {
-      // Sends are dropped silently while the socket is not connected.
-      if (fDeviceSocket.Connected == false)
+      // Sends are dropped silently while the socket is not connected, or before Open made one.
+      if (fDeviceSocket == null || fDeviceSocket.Connected == false)
         return;
 
       lock (fLockIndicator) //this avoids corruption for simultaneus calls to send, whithin the same thread or different
@@ -196,8 +210,8 @@ namespace ComDriver
         }
         catch
         {
+          // Close raises OnClose.
           Close();
-          OnCloseEvent();
         }
       }
     }

@@ -16,7 +16,8 @@ namespace ComDriver
     public string RemoteIPStr
     {
       get { return fRemoteIP.ToString(); }
-      set { IPAddress.TryParse(value, out fRemoteIP); }
+      // Text that does not parse gives IPAddress.None, as for a null address.
+      set { if (!IPAddress.TryParse(value, out fRemoteIP)) fRemoteIP = IPAddress.None; }
     }
 
     public IPAddress RemoteIP

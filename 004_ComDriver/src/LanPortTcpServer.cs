@@ -104,6 +104,8 @@ namespace ComDriver
 			}
 			catch
 			{
+                // A socket that failed to bind or listen is released.
+                if (fDeviceSocket != null) fDeviceSocket.Close();
                 NotifyStatusChange(LanPortTcpServerStatusFlags.Closed);
                 OnCloseEvent();
 			}
@@ -117,10 +119,16 @@ namespace ComDriver
 
                 handler.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, true);
                 // A value of 0 rejects every client. With a limit of 2 and two clients connected,
-                // a third is disconnected right after accept.
-                if(fCurrentSettings.ClientsMaxCount > 0 && fHandlersList.Count < fCurrentSettings.ClientsMaxCount)
+                // a third is disconnected right after accept. The list is checked and changed
+                // under the lock that Send and Close hold.
+                bool accepted;
+                lock (fLockIndicator)
                 {
-                    fHandlersList.Add(handler);
+                    accepted = fCurrentSettings.ClientsMaxCount > 0 && fHandlersList.Count < fCurrentSettings.ClientsMaxCount;
+                    if (accepted) fHandlersList.Add(handler);
+                }
+                if(accepted)
+                {
                     NotifyStatusChange(LanPortTcpServerStatusFlags.ClientConnected, handler);
 
                     // Create the state object for the async receive.
@@ -134,12 +142,20 @@ namespace ComDriver
                     // status change for it.
                     handler.BeginDisconnect(false, CallbackClose, handler);
                 }
-                // Accepting is re-armed once per client. Any exception above skips this line, and
-                // accepting stops without notice.
+                // Accepting is re-armed once per client.
                 listener.BeginAccept(AcceptCallback, listener);
             }
             catch
             {
+                // A client that fails right after accept does not stop the server: accepting is
+                // re-armed. On a closed listener BeginAccept throws again, which ends the loop.
+                try
+                {
+                    ((Socket)ar.AsyncState).BeginAccept(AcceptCallback, ar.AsyncState);
+                }
+                catch
+                {
+                }
             }
         }
 
@@ -149,20 +165,23 @@ namespace ComDriver
 		public void Close()
         {
             // Closing the listener makes the pending accept callback fail, which ends the accept
-            // loop.
-            fDeviceSocket.Close();
+            // loop. Before the first Open there is no listener.
+            if (fDeviceSocket != null) fDeviceSocket.Close();
             NotifyStatusChange(LanPortTcpServerStatusFlags.Closed);
             OnCloseEvent();
 
-            if(fHandlersList.Count > 0)
-			{
-                foreach (Socket t in fHandlersList.ToArray())
+            lock (fLockIndicator)
+            {
+                if(fHandlersList.Count > 0)
                 {
-                    DisconnectHandler(t);
+                    foreach (Socket t in fHandlersList.ToArray())
+                    {
+                        DisconnectHandler(t);
+                    }
+                    // Cleared right after the BeginDisconnect calls, so CallbackClose no longer
+                    // finds these sockets and raises no ClientDisconnected for them.
+                    fHandlersList.Clear();
                 }
-                // Cleared right after the BeginDisconnect calls, so CallbackClose no longer finds
-                // these sockets and raises no ClientDisconnected for them.
-                fHandlersList.Clear();
             }
 		}
 
@@ -196,16 +215,33 @@ namespace ComDriver
             {
                 // The disconnect ended the pending receive, and ReadCallback closed the socket first.
             }
+            catch (SocketException)
+            {
+                // The client had already reset the connection.
+            }
+            // The disconnected socket is released.
+            client.Close();
 
             if (client.Equals(fDeviceSocket))
             {
                 NotifyStatusChange(LanPortTcpServerStatusFlags.Closed);
                 OnCloseEvent();
             }
-            else if(fHandlersList.Contains(client))
+            else if(RemoveHandler(client))
             {
-                fHandlersList.Remove(client);
                 NotifyStatusChange(LanPortTcpServerStatusFlags.ClientDisconnected, client);
+            }
+        }
+
+        /// <summary>
+        /// Takes a client off the list under the lock that Send and Close hold; false when it was
+        /// not there.
+        /// </summary>
+        private bool RemoveHandler(Socket handler)
+        {
+            lock (fLockIndicator)
+            {
+                return fHandlersList.Remove(handler);
             }
         }
 
@@ -301,7 +337,7 @@ namespace ComDriver
 				finally
 				{
 					// Do not try to reconnect. If device is connected he should try to reconnect from time to time.
-					fHandlersList.Remove(handler);
+					RemoveHandler(handler);
 					NotifyStatusChange(LanPortTcpServerStatusFlags.ClientDisconnected, handler);
 				}
 			}

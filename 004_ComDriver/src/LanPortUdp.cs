@@ -82,6 +82,8 @@ namespace ComDriver {
         fRemoteEndPointRx = new IPEndPoint(IPAddress.Any, (int)fCurrentSettings.RemotePort);
         fRemoteEndPointTx = new IPEndPoint(fCurrentSettings.RemoteIP, (int)fCurrentSettings.RemotePort);
 
+        // A socket left by an earlier Open is released first.
+        if (fDeviceSocket != null) fDeviceSocket.Close();
         // The socket is IPv4 only. A failure to bind to the local interface is caught below and
         // reported as Closed.
         fDeviceSocket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
@@ -99,7 +101,8 @@ namespace ComDriver {
 
       } catch {
         // Any setup failure, such as a bad interface or a local port already in use, is reported
-        // only as a Closed status.
+        // only as a Closed status, and the socket is released.
+        if (fDeviceSocket != null) fDeviceSocket.Close();
         NotifyStatusChange(LanPortUdpStatusFlags.Closed);
       }
     }
@@ -132,8 +135,8 @@ namespace ComDriver {
         try {
           fDeviceSocket.BeginSendTo(data, 0, dataSize, 0, fRemoteEndPointTx, new AsyncCallback(SendCallback), fDeviceSocket);
         } catch {
+          // Close raises OnClose.
           Close();
-          OnCloseEvent();
         }
       }
 
@@ -174,18 +177,21 @@ namespace ComDriver {
 
       if (client == null) return false;
       EndPoint RemoteClient = (EndPoint)fRemoteEndPointRx;
+      bool received = false;
       try {
-        // A failed completion, for example on a closed socket, leaves the count at 0, which ends
-        // the receive loop.
         recvBytesNb = client.EndReceiveFrom(ar, ref RemoteClient);
+        received = true;
+      } catch (SocketException ex) {
+        // A reset reported for an earlier send to a closed remote port does not end receiving.
+        received = ex.SocketErrorCode == SocketError.ConnectionReset;
       } catch (Exception) {
       }
-      // Only a non-empty datagram triggers the next receive. Zero bytes or an error stops
-      // receiving until the port is opened again.
-      if (recvBytesNb > 0) {
+      // Any datagram, an empty one too, triggers the next receive. Another error, for example on
+      // a closed socket, stops receiving until the port is opened again.
+      if (received) {
         // Handlers get the shared buffer, and only its first recvBytesNb bytes are valid. The next
         // receive overwrites it after the handlers return, so copy the data if it must be kept.
-        OnReceiveEvent(state.buffer, recvBytesNb, null);
+        if (recvBytesNb > 0) OnReceiveEvent(state.buffer, recvBytesNb, null);
         // Prepare next request.
         client.BeginReceiveFrom(state.buffer, 0, 1500, 0, ref RemoteClient, new AsyncCallback(ReadCallback), state);
         return true;

@@ -20,7 +20,8 @@ namespace ComDriver
     public string LocalInterfaceStr
     {
       get { return fLocalInterface.ToString(); }
-      set { IPAddress.TryParse(value, out fLocalInterface); }
+      // Text that does not parse gives IPAddress.None, as for a null address.
+      set { if (!IPAddress.TryParse(value, out fLocalInterface)) fLocalInterface = IPAddress.None; }
     }
 
     public IPAddress LocalInterface
@@ -40,7 +41,7 @@ namespace ComDriver
     public string RemoteIPStr
     {
       get { return fRemoteIP.ToString(); }
-      set { IPAddress.TryParse(value, out fRemoteIP); }
+      set { if (!IPAddress.TryParse(value, out fRemoteIP)) fRemoteIP = IPAddress.None; }
     }
 
     public IPAddress RemoteIP

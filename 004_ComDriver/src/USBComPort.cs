@@ -154,10 +154,15 @@ namespace ComDriver
 					// device handlers wait out the full interval.
 					Thread.Sleep(CONNECT_RETRY_INTERVAL);
 					// The reopen runs as an asynchronous delegate, so this handler returns without
-					// waiting for base.Open.
+					// waiting for base.Open. It takes the lock and reopens only while the port is
+					// still wanted open, so a Close in the meantime stands.
 					new Action(() => 
 					{
-						base.Open();
+						lock (fDeviceLock)
+						{
+							if (fDeviceOpen)
+								base.Open();
+						}
 					}).BeginInvoke(null, null);
 			    }
 			}

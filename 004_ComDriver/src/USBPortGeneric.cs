@@ -255,6 +255,11 @@ namespace ComDriver
         /// </summary>
         private bool fErrorFlag;
 
+        /// <summary>
+        /// Ports alive in this process; the library is shut down when the last one is finalized.
+        /// </summary>
+        private static int fInstanceCount;
+
 
         /// <summary>
         /// Event for handle commands
@@ -472,6 +477,8 @@ namespace ComDriver
         /// </summary>
         public USBPortGeneric(int ReceiveBufferSize, int SendBufferSize, int RequestBufferSize)
         {
+            // Counted first, since the finalizer also runs when the check below throws.
+            Interlocked.Increment(ref fInstanceCount);
             if (DeviceStateNotifier == null)
             {
                 // The notifier is static and shared by every port, so Initialize must run once
@@ -513,7 +520,9 @@ namespace ComDriver
                 Close();
             }
 
-            UsbDevice.Exit();
+            // The library is shut down for all ports, so only when the last one goes.
+            if (Interlocked.Decrement(ref fInstanceCount) == 0)
+                UsbDevice.Exit();
         }
 
         public void EnableDeviceNotifier(bool enable)
@@ -559,10 +568,12 @@ namespace ComDriver
         /// </summary>
         private bool OnReceiveEvent(byte[] data, int NbOfData)
         {
-            if(OnReceiveEventHandler == null)	return false;
+            // One read of the field, so a handler removed meanwhile is not invoked as null.
+            PortReceiveHandler handler = OnReceiveEventHandler;
+            if(handler == null)	return false;
             // When a handler is attached, received bytes go only to it and never enter
             // ReceiveFIFO. GetData and GetString then return nothing.
-            OnReceiveEventHandler(data, NbOfData, null);
+            handler(data, NbOfData, null);
             return true;
         }
 
@@ -571,9 +582,10 @@ namespace ComDriver
         /// </summary>
         private void NotifyDeviceArrival()
         {
-            if (OnDeviceArrivalEventHandler != null)
-            {              
-                OnDeviceArrivalEventHandler();
+            DeviceStateEvent handler = OnDeviceArrivalEventHandler;
+            if (handler != null)
+            {
+                handler();
             }
         }
 
@@ -582,9 +594,10 @@ namespace ComDriver
         /// </summary>
         private void NotifyDeviceRemoval()
         {
-            if (OnDeviceRemovalEventHandler != null)
+            DeviceStateEvent handler = OnDeviceRemovalEventHandler;
+            if (handler != null)
             {
-                OnDeviceRemovalEventHandler();
+                handler();
             }
         }
 
@@ -593,9 +606,10 @@ namespace ComDriver
         /// </summary>
         private void NotifyDeviceFound()
         {
-            if (OnDeviceFoundEventHandler != null)
+            DeviceStateEvent handler = OnDeviceFoundEventHandler;
+            if (handler != null)
             {
-                OnDeviceFoundEventHandler();
+                handler();
             }
         }
 
@@ -604,9 +618,10 @@ namespace ComDriver
         /// </summary>
         private void NotifyDeviceNotFound()
         {
-            if (OnDeviceNotFoundEventHandler != null)
+            DeviceStateEvent handler = OnDeviceNotFoundEventHandler;
+            if (handler != null)
             {
-                OnDeviceNotFoundEventHandler();
+                handler();
             }
         }
 
@@ -624,12 +639,21 @@ namespace ComDriver
                 
                 fErrorFlag = true;
 
-                if (OnDeviceErrorEventHandler != null)
+                DeviceStateEvent errorHandlers = OnDeviceErrorEventHandler;
+                if (errorHandlers != null)
                 {
-                  // The handler is invoked asynchronously. The calling background thread holds its
-                  // own lock here and must return to set its stop flag rather than wait on user
-                  // code.
-                  OnDeviceErrorEventHandler.BeginInvoke(null,null);
+                  // Each handler is invoked asynchronously, one BeginInvoke each since it takes a
+                  // single target. The calling background thread holds its own lock here and must
+                  // return to set its stop flag rather than wait on user code. The handlers are
+                  // started from a pool thread, since a handler that closes the port aborts the
+                  // calling thread before it could start the next one.
+                  ThreadPool.QueueUserWorkItem(state =>
+                  {
+                    foreach (DeviceStateEvent handler in errorHandlers.GetInvocationList())
+                    {
+                      handler.BeginInvoke(null, null);
+                    }
+                  });
                 }
             }
         }
@@ -641,8 +665,8 @@ namespace ComDriver
         {
             try
             {
-                // A second Open while already open does nothing. OpenAlreadyDone is set only at
-                // the end, so a failure part-way leaves it false.
+                // A second Open while already open does nothing. OpenAlreadyDone is set at the end,
+                // or by the catch below when a failure leaves the device open.
                 if (OpenAlreadyDone == false)
                 {
                     USB_DeviceFinder = new UsbDeviceFinder(CurrentSettings.VendorID, CurrentSettings.ProductID);                   
@@ -757,10 +781,15 @@ namespace ComDriver
             }
             catch (Exception e)
             {
-                // Exceptions are only written to the console and never reach the caller. A failure
-                // before the flag is set leaves the port closed, possibly with threads already
-                // started.
+                // Exceptions are written to the console. A failure once the device is open marks
+                // the port open, so that Close releases the device and any threads already
+                // started, and is reported as a device error.
                 Console.WriteLine(e.ToString());
+                if (USB_VCP_Device != null)
+                {
+                    OpenAlreadyDone = true;
+                    NotifyDeviceError();
+                }
             }
         }
 
@@ -778,8 +807,9 @@ namespace ComDriver
                     // The receive threads hold their lock while blocked in Read with an infinite
                     // timeout (-1). They are aborted first, because otherwise taking ReceiveLock
                     // and RequestLock below could wait forever.
-                    ReceiveDataThread.Abort();
-                    ReceiveRequestThread.Abort();
+                    // After a failed Open they may not exist yet, nor the endpoints below.
+                    ReceiveDataThread?.Abort();
+                    ReceiveRequestThread?.Abort();
 
 
                     // The three locks are always taken in the order receive, request, send. Any
@@ -809,16 +839,16 @@ namespace ComDriver
                                 USB_VCP_Device.ControlTransfer(ref ControlSetupPacket, null, 0, out iTransmitted); 
 
                                 // flush transfert
-                                ReadDataEP.ReadFlush();
+                                ReadDataEP?.ReadFlush();
                                 // Each endpoint is flushed before it is disposed and set to null.
                                 // The receive loops check for null, so a thread that survives does
                                 // not read a disposed reader.
-                                ReadDataEP.Dispose();
+                                ReadDataEP?.Dispose();
                                 ReadDataEP = null;
 
 
-								ReadRequestEP.ReadFlush();
-                                ReadRequestEP.Dispose();
+								ReadRequestEP?.ReadFlush();
+                                ReadRequestEP?.Dispose();
                                 ReadRequestEP = null;
 
                                 IUsbDevice wholeUsbDevice = USB_VCP_Device as IUsbDevice;
@@ -1329,6 +1359,10 @@ namespace ComDriver
                                 case ErrorCode.None:
                                     // consume data now they have been send
                                     SendFIFO.Consume(iLen);
+                                    break;
+                                // A write the device did not take in time stays queued and is
+                                // tried again on the next pass.
+                                case ErrorCode.IoTimedOut:
                                     break;
                                 //Error Disconnected !                                                     
                                 case ErrorCode.IoCancelled:

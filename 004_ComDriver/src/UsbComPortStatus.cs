@@ -63,7 +63,8 @@ namespace ComDriver
         }
 
         /// <summary>
-        /// Flags not listed here report "Closed", which matches the Disabled fallback in GetState.
+        /// Each flag names its cause; an unknown flag reports "Closed", which matches the Disabled
+        /// fallback in GetState.
         /// </summary>
         string GetStatusMessage()
         {
@@ -75,6 +76,16 @@ namespace ComDriver
                     return "Waiting device connection...";
                 case UsbPortStatusFlags.DeviceConnected:
                     return "Device connected";
+                case UsbPortStatusFlags.DeviceError:
+                    return "Device error";
+                case UsbPortStatusFlags.ControlMessageSendFailed:
+                    return "Control message send failed";
+                case UsbPortStatusFlags.ControlMessageReceiveFailed:
+                    return "Control message receive failed";
+                case UsbPortStatusFlags.UsbMessageSendFailed:
+                    return "USB message send failed";
+                case UsbPortStatusFlags.UsbMessageReceiveFailed:
+                    return "USB message receive failed";
             }
             return "Closed";
         }

@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Text;
+using System.Threading;
 using ComDriver;
 using ComDriver.Lib.Utils;
 using UpdaterNORRORIO;
@@ -117,6 +119,28 @@ public class ComDriverTests
     }
 
     [Fact]
+    public void UsbDeviceErrorReachesEveryHandlerAndCloseStands()
+    {
+        USBPortGeneric.Initialize();
+        var usb = new USBComPort(new UniversalPortSettings { VendorID = 0xC251, ProductID = 0xA000, UsbDataBits = 8 });
+        int errors = 0;
+        usb.DeviceErrorEvent += () => Interlocked.Increment(ref errors);
+        FieldInfo deviceOpen = typeof(USBPortGeneric).GetField("OpenAlreadyDone", BindingFlags.NonPublic | BindingFlags.Instance);
+        usb.Open();
+        Assert.Equal(UsbPortStatusFlags.DeviceConnected, ((IUsbComPortStatus)usb.Status).StatusFlag);
+
+        // The device goes away: its data endpoint ends, as on an unplug.
+        ((IDisposable)typeof(USBPortGeneric).GetField("ReadDataEP", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(usb)).Dispose();
+        Assert.True(Helpers.WaitFor(() => errors == 1 && ((IUsbComPortStatus)usb.Status).StatusFlag == UsbPortStatusFlags.PortOpenAndWaiting));
+        usb.Close();
+
+        Assert.False(Helpers.WaitFor(() => (bool)deviceOpen.GetValue(usb), 3000), "reopened after Close");
+        Assert.Equal(UsbPortStatusFlags.PortClosed, ((IUsbComPortStatus)usb.Status).StatusFlag);
+        Assert.Equal("Device error", new UsbComPortStatus(UsbPortStatusFlags.DeviceError).StatusMessage);
+        Assert.Equal("USB message send failed", new UsbComPortStatus(UsbPortStatusFlags.UsbMessageSendFailed).StatusMessage);
+    }
+
+    [Fact]
     public void PortSettingsSurviveTheUserFileAndClone()
     {
         string file = Path.Combine(Helpers.TempDir(), "UserConfig.xml");
@@ -133,6 +157,13 @@ public class ComDriverTests
                 (copy.Protocol, copy.PortName, copy.BaudRate, copy.RemoteIPStr, copy.RemotePort, copy.LocalPort, copy.VendorID, copy.UsbParity));
         }
         Assert.NotSame(loaded.DeviceComSettings, clone);
+
+        File.WriteAllText(file, File.ReadAllText(file).Replace("RemoteIP=\"127.0.0.2\"", "RemoteIP=\"\"").Replace("LocalInterface=\"255.255.255.255\"", "LocalInterface=\"none\""));
+        var unset = new UserParams();
+        unset.LoadFromXml(file);
+        var unsetClone = (UniversalPortSettings)unset.DeviceComSettings.Clone();
+        var udp = (LanPortUdpSettings)new LanPortUdpSettings { LocalInterfaceStr = "", RemoteIPStr = "none" }.Clone();
+        Assert.Equal(new[] { IPAddress.None, IPAddress.None, IPAddress.None, IPAddress.None }, new[] { unsetClone.LocalInterface, unsetClone.RemoteIP, udp.LocalInterface, udp.RemoteIP });
     }
 
     [Fact]
@@ -159,5 +190,8 @@ public class ComDriverTests
         refused.Send("lost");
         none.Send("lost");
         Assert.Equal(string.Empty, refused.Received.ToString());
+
+        var neverOpened = new LanPortTcpClient();
+        Assert.Null(Record.Exception(() => { new LanPortTcpServer().Close(); neverOpened.Send(new byte[1], 1, null); neverOpened.Close(); }));
     }
 }
