@@ -116,7 +116,8 @@ namespace UpdaterNORRORIO
                 // into a no-op.
                 try
                 {
-                    fLogfile = new StreamWriter(fUserDataDirectory + UpdaterParams.LogsFileName);
+                    // Synchronized, since the core's worker thread logs beside the UI thread.
+                    fLogfile = TextWriter.Synchronized(new StreamWriter(fUserDataDirectory + UpdaterParams.LogsFileName));
                 }
                 catch
                 {
@@ -449,24 +450,28 @@ namespace UpdaterNORRORIO
         /// </summary>
         private int DeviceNumQuery()
         {
-            DevForm frmDevice = new DevForm();
+            // A modal form is not disposed by closing, so the using block does it.
+            using (DevForm frmDevice = new DevForm())
+            {
+                ixsaTra.Process.ProductInfo productInfo = new ixsaTra.Process.ProductInfo();
+                productInfo.LoadFromXml(UpdaterParams.ProductFileName);
+                ixsaTra.Process.Device device = new ixsaTra.Process.Device();
+                device.LoadFromXml(productInfo.DevFile);
 
-            ixsaTra.Process.ProductInfo productInfo = new ixsaTra.Process.ProductInfo();
-            productInfo.LoadFromXml(UpdaterParams.ProductFileName);
-            ixsaTra.Process.Device device = new ixsaTra.Process.Device();
-            device.LoadFromXml(productInfo.DevFile);
-
-            frmDevice.DeviceInfo = device;
-            frmDevice.ShowDialog(this);
-            return frmDevice.DeviceNum;
+                frmDevice.DeviceInfo = device;
+                frmDevice.ShowDialog(this);
+                return frmDevice.DeviceNum;
+            }
         }
 
         #endregion
 
         private void AboutProductMenuItem_Click(object sender, EventArgs e)
         {
-            AboutForm frmAbout = new AboutForm(UpdaterParams.AppTitle, fUpdaterVersion.GetVersion());
-            frmAbout.ShowDialog(this);
+            using (AboutForm frmAbout = new AboutForm(UpdaterParams.AppTitle, fUpdaterVersion.GetVersion()))
+            {
+                frmAbout.ShowDialog(this);
+            }
         }
     }
 }

@@ -261,12 +261,12 @@ namespace UpdaterNORRORIO
 			if (this.fCurSettings.LocalInterface != null)
 			{
 				// TCP server and UDP share LocalInterface. An interface no longer present falls
-				// back to the first entry.
+				// back to the first entry, or to none while the list is empty.
 				int tcpServerNetworkInterfaceInd = this.comboBox_SettingsTCPServerNetworkInterface.Items.IndexOf(this.fCurSettings.LocalInterface);
 				if (tcpServerNetworkInterfaceInd != -1)
 					this.comboBox_SettingsTCPServerNetworkInterface.SelectedIndex = tcpServerNetworkInterfaceInd;
 				else
-					this.comboBox_SettingsTCPServerNetworkInterface.SelectedIndex = 0;
+					this.comboBox_SettingsTCPServerNetworkInterface.SelectedIndex = this.comboBox_SettingsTCPServerNetworkInterface.Items.Count > 0 ? 0 : -1;
 			}
 
 			if (this.fCurSettings.LocalPort != 0)
@@ -279,7 +279,7 @@ namespace UpdaterNORRORIO
 				if (udpNetworkInterfaceInd != -1)
 					this.comboBox_SettingsUDPNetworkInterface.SelectedIndex = udpNetworkInterfaceInd;
 				else
-					this.comboBox_SettingsUDPNetworkInterface.SelectedIndex = 0;
+					this.comboBox_SettingsUDPNetworkInterface.SelectedIndex = this.comboBox_SettingsUDPNetworkInterface.Items.Count > 0 ? 0 : -1;
 			}
 
 			if (this.fCurSettings.RemoteIP != null)

@@ -59,28 +59,35 @@ namespace UpdaterNORRORIO
             fCmdFound.Reset();
 
             fDeviceCom.Open();
-            do
+            // The port is closed whatever happens while it is open.
+            try
             {
+                do
+                {
+                    if (OnProgressEvent != null)
+                    {
+                        // Reports progress before each send, e.g. nbRetry 4 gives 0, 25, 50,
+                        // 75; a nbRetry of 0 throws a divide-by-zero here.
+                        OnProgressEvent(this, 100 * _retries / nbRetry);
+                    }
+
+                    DeviceComSend(String.Format("{0}{1}", UPDATER_CMD_ARG, UPDATER_CMD));
+
+                    ++_retries;
+                } while (!fCmdFound.WaitOne(timeout) && _retries < nbRetry);
+
                 if (OnProgressEvent != null)
                 {
-                    // Reports progress before each send, e.g. nbRetry 4 gives 0, 25, 50, 75; a
-                    // nbRetry of 0 throws a divide-by-zero here.
-                    OnProgressEvent(this, 100 * _retries / nbRetry);
+                    OnProgressEvent(this, 100);
                 }
-
-                DeviceComSend(String.Format("{0}{1}", UPDATER_CMD_ARG, UPDATER_CMD));
-
-                ++_retries;
-            } while (!fCmdFound.WaitOne(timeout) && _retries < nbRetry);
-
-            if (OnProgressEvent != null)
-            {
-                OnProgressEvent(this, 100);
+                // Reports 100 whether or not the echo was seen, then pauses briefly before closing
+                // the port.
+                Thread.Sleep(100);
             }
-            // Reports 100 whether or not the echo was seen, then pauses briefly before closing the
-            // port.
-            Thread.Sleep(100);
-            fDeviceCom.Close();
+            finally
+            {
+                fDeviceCom.Close();
+            }
         }
 
         private void DeviceComSend(String cmd)
