@@ -28,7 +28,7 @@ namespace drameNia.Data
             }
             set
             {
-                SetpDeferredSend(value);
+                SetDeferredSend(value);
             }
         }
 
@@ -57,7 +57,7 @@ namespace drameNia.Data
         /// Setting true restarts the one-shot timer each time, so the period runs from the latest
         /// direct send or flush.
         /// </summary>
-        private void SetpDeferredSend(bool value)
+        private void SetDeferredSend(bool value)
         {
             fDeferredSend = value;
             if (fDeferredSend)

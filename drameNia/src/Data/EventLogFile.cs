@@ -97,7 +97,7 @@ namespace drameNia.Data
         /// </summary>
         private string EntryToCsvLine(EventLogEntry entry)
         {
-            return "\"" + entry.Time.ToString() + "\",\"" + entry.Level.ToString() + "\",\"" + ("" + entry.Message).Replace("\"", "\"\"") + "\"\r\n";
+            return "\"" + entry.Time + "\",\"" + entry.Level.ToString() + "\",\"" + ("" + entry.Message).Replace("\"", "\"\"") + "\"\r\n";
         }
     }
 }

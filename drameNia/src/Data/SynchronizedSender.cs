@@ -26,7 +26,7 @@ namespace drameNia.Data
             }
             set
             {
-                SetpRequestsCounter(value);
+                SetRequestsCounter(value);
             }
         }
 
@@ -58,7 +58,7 @@ namespace drameNia.Data
         /// from the last reply. With a threshold of 10, the 11th outstanding request starts the
         /// 4000 ms timer.
         /// </summary>
-        private void SetpRequestsCounter(uint value)
+        private void SetRequestsCounter(uint value)
         {
             if (value <= fSentRequestsThreshold && fRequestsCounter > fSentRequestsThreshold)
             {

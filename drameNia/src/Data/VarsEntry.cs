@@ -43,8 +43,7 @@ namespace drameNia.Data
                 {
                     // The cast to int makes indices above int.MaxValue print as negative numbers,
                     // e.g. 4294967295 becomes -1.
-                    var xInt = (int)x;
-                    rawData += xInt.ToString() + ",";
+                    rawData += ((int)x).ToString() + ",";
                 }
             }
             rawData += Value.ToString() + Name;
@@ -67,8 +66,7 @@ namespace drameNia.Data
             {
                 foreach (var x in IndexList)
                 {
-                    var xInt = (int)x;
-                    rawData += xInt.ToString() + ",";
+                    rawData += ((int)x).ToString() + ",";
                 }
             }
             rawData += Name;
@@ -96,8 +94,7 @@ namespace drameNia.Data
             {
                 foreach (var x in IndexList)
                 {
-                    var xInt = (int)x;
-                    rawData += xInt.ToString() + ",";
+                    rawData += ((int)x).ToString() + ",";
                 }
             }
             rawData += Value.ToString() + "\r\n";
