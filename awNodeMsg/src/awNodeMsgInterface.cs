@@ -24,13 +24,13 @@ namespace awNodeMsg
         private awNodeLayer fNodeLayer;
         private awNodeControlLayer fNodeControlLayer;
 
-        public delegate void SendDataToComDelgate(byte[] data, int dataSize);
+        public delegate void SendDataToComDelegate(byte[] data, int dataSize);
         public delegate void NodeInterfaceRcvEventHandler();
         public delegate void NodeInterfaceRcvMessageHandler(int srcNode, byte[] msgData, int msgDataCount);
 
         public event NodeInterfaceRcvEventHandler OnReceiveEvent;
         public event NodeInterfaceRcvMessageHandler OnReceiveMsg;
-        public event SendDataToComDelgate SendDataToComHandler;
+        public event SendDataToComDelegate SendDataToComHandler;
 
         public int NbMsgAck
         {
@@ -111,20 +111,12 @@ namespace awNodeMsg
 #region interface
         public int SendMessage(int dstNode, byte[] msgData, int msgDataCount, awNodeControlLayer.NodeMsgControlSendStatusHandler statusHandler)
         {
-            int state;
-
-            state = fNodeControlLayer.SendMessage(dstNode, msgData, msgDataCount, fNbMsgAck, fMsgTimeout, fNbRetry, statusHandler);
-
-            return state;
+            return fNodeControlLayer.SendMessage(dstNode, msgData, msgDataCount, fNbMsgAck, fMsgTimeout, fNbRetry, statusHandler);
         }
 
         public int SendMessage(int dstNode, byte[] msgData, int msgDataCount)
         {
-            int state;
-
-            state = fNodeControlLayer.SendMessage(dstNode, msgData, msgDataCount, fNbMsgAck, fMsgTimeout, fNbRetry, null);
-
-            return state;
+            return fNodeControlLayer.SendMessage(dstNode, msgData, msgDataCount, fNbMsgAck, fMsgTimeout, fNbRetry, null);
         }
 
         /// <summary>
