@@ -76,55 +76,55 @@ namespace ixsaTra.Process
             tSubInstruction sub = inst.SubInstCode;
             switch (inst.InstCode)
             {
-                case tInstrunction.INST_SYNC:
+                case tInstruction.INST_SYNC:
                     if (sub == tSubInstruction.SUBINST_EVNENIX)
                         return Sync();
                     throw new GestProgInvalidInstructionErrorException(inst.ToString());
-                case tInstrunction.INST_MESSAGE:
+                case tInstruction.INST_MESSAGE:
                     return Once(() => { if (OnMessage != null) OnMessage(new GestProgInfoMessage(op)); return true; });
-                case tInstrunction.INST_NOP:
+                case tInstruction.INST_NOP:
                     return Once(() => Action(welreTia.UPDATER_CMD_NOP, 0, NO_DATA, null));
-                case tInstrunction.INST_END:
+                case tInstruction.INST_END:
                     return Once(() => Action(welreTia.UPDATER_CMD_END, 0, NO_DATA, null));
-                case tInstrunction.INST_RESET:
+                case tInstruction.INST_RESET:
                     return Once(() => Action(sub == tSubInstruction.SUBINST_HOT_RESET ? welreTia.UPDATER_CMD_HOT_RESET : welreTia.UPDATER_CMD_RESET, 0, NO_DATA, null));
-                case tInstrunction.INST_PING_BOARD:
+                case tInstruction.INST_PING_BOARD:
                     return Ping(sub, op);
-                case tInstrunction.INST_SELECT:
+                case tInstruction.INST_SELECT:
                     return Once(() => Select(sub, op));
-                case tInstrunction.INST_DEV:
+                case tInstruction.INST_DEV:
                     return Once(() => Dev(sub, op));
-                case tInstrunction.INST_ID:
+                case tInstruction.INST_ID:
                     return Once(() => Id(sub, op));
-                case tInstrunction.INST_VERSION:
+                case tInstruction.INST_VERSION:
                     return Once(() => Value(welreTia.UPDATER_CMD_VERSION, sub, VersionHex(op), () => new GestProgUpdateFailureErrorException(), null));
-                case tInstrunction.INST_UPDATER:
+                case tInstruction.INST_UPDATER:
                     return Once(() => Value(welreTia.UPDATER_CMD_VERSION_UPDATE, sub, VersionHex(op), null, null));
-                case tInstrunction.INST_REVISION:
+                case tInstruction.INST_REVISION:
                     return Once(() => Value(welreTia.UPDATER_CMD_REVISION, sub, DecimalHex(op, 1), () => new GestProgRevisionErrorException(), null));
-                case tInstrunction.INST_CHECKSUM_BOOTMINI:
+                case tInstruction.INST_CHECKSUM_BOOTMINI:
                     return Once(() => Value(welreTia.UPDATER_CMD_BOOTEXT_CHECKSUM, sub, Hex(op, 2), () => new GestProgInvalidBootMiniCRCException(), null));
-                case tInstrunction.INST_OPTION:
+                case tInstruction.INST_OPTION:
                     return Once(() => Value(welreTia.UPDATER_CMD_OPTION, sub, op == String.Empty ? fDeviceDecr.ValidOption.ToString("X4") : Hex(op, 2), null,
                         v => fDeviceDecr.SoftOption = Convert.ToInt32(v, 16)));
-                case tInstrunction.INST_DETECTEDOPTIONS:
+                case tInstruction.INST_DETECTEDOPTIONS:
                     return Once(() => DetectedOptions(sub, op));
-                case tInstrunction.INST_VALIDATE:
+                case tInstruction.INST_VALIDATE:
                     if (sub == tSubInstruction.SUBINST_SET)
                         return Once(() => Action(welreTia.UPDATER_CMD_VALIDATE, 0, new byte[] { 1 }, () => new GestProgUpdateFailureErrorException()));
                     return Once(() => Value(welreTia.UPDATER_CMD_VALIDATE, sub, DecimalHex(op, 1), null, null));
-                case tInstrunction.INST_TRANSFERT:
+                case tInstruction.INST_TRANSFERT:
                     return Transfer(welreTia.UPDATER_CMD_PROGRAM, 0, op, () => new GestProgErasingException(), fParameters.ProgramErrorMax, () => new GestProgProgramException());
-                case tInstrunction.INST_LOAD_BOOT:
+                case tInstruction.INST_LOAD_BOOT:
                     if (sub == tSubInstruction.SUBINST_UNLOAD)
                         return Once(() => Action(welreTia.UPDATER_CMD_BOOTEXT_ERASE, 0, NO_DATA, () => new GestProgErasingException()));
                     return Transfer(welreTia.UPDATER_CMD_BOOTEXT_LOAD, (UInt32)(sub == tSubInstruction.SUBINST_EXTENDED ? 0 : sub == tSubInstruction.SUBINST_MINI ? 1 : 2),
                         op, () => new GestProgBootLoaderFlashWriteErrorException(), 0, () => new GestProgBootLoaderFlashWriteErrorException());
-                case tInstrunction.INST_GO:
+                case tInstruction.INST_GO:
                     return Go(sub, op);
-                case tInstrunction.INST_MULTICAST:
+                case tInstruction.INST_MULTICAST:
                     return Once(() => Multicast(sub, op));
-                case tInstrunction.INST_COM:
+                case tInstruction.INST_COM:
                     return Once(() => Com(sub, op));
             }
             return null;

@@ -276,7 +276,7 @@ namespace ixsaTra.Process
                 fRcvCommandList.Add(msg);
                 fCmdTimer.ResetTime();
             }
-            if ((fCmdTimer.Milliseconds > fParameters.BootCmdTimeout) && (fInstruction.InstCode != tInstrunction.INST_PING_BOARD))
+            if ((fCmdTimer.Milliseconds > fParameters.BootCmdTimeout) && (fInstruction.InstCode != tInstruction.INST_PING_BOARD))
             {
                 throw new GestProgBootCmdTimeoutException();
             }

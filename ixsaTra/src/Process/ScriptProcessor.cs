@@ -173,7 +173,7 @@ namespace ixsaTra.Process
 
                             switch (fTmpInst.InstCode)
                             {
-                                case tInstrunction.INST_WAIT:
+                                case tInstruction.INST_WAIT:
                                     try
                                     {
                                         // The wait operand is decimal milliseconds; a non-numeric
@@ -190,7 +190,7 @@ namespace ixsaTra.Process
                                     Timer.ResetTime();
                                     State = ScriptProcessorState.sWAIT_TIMER;
                                     break;
-                                case tInstrunction.INST_FLAG:
+                                case tInstruction.INST_FLAG:
                                     int tmpFlagValue;
                                     try
                                     {
@@ -243,7 +243,7 @@ namespace ixsaTra.Process
                                             throw new ScriptProcessorInvalidInstructionException(Stack.GetCurrentSection().FileName, Stack.GetCurrentSection().SectionName, Stack.GetCurrentSection().CurrentStep + 1);
                                     }
                                     break;
-                                case tInstrunction.INST_EXECUTE:
+                                case tInstruction.INST_EXECUTE:
                                     switch (fTmpInst.SubInstCode)
                                     {
                                         case tSubInstruction.SUBINST_FILE:

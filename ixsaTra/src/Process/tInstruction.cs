@@ -1,7 +1,7 @@
 namespace ixsaTra.Process
 {
     // INSTRUCTIONS
-    public enum tInstrunction
+    public enum tInstruction
     {
         /// <summary>
         /// Values are explicit and run from 0 without gaps. INST_EMPTY is 0, so it is what a
