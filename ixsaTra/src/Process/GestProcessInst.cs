@@ -32,8 +32,8 @@ namespace ixsaTra.Process
         private IEnumerator<bool> fSteps;
         private bool fMulticastBuilt;
 
-        public GestProcessInst(UpdaterComInterface comBuffer, Device deviceDecr, GestProgParameters parameters)
-            : base(comBuffer, deviceDecr, parameters)
+        public GestProcessInst(UpdaterComInterface comBuffer, Device device, GestProgParameters parameters)
+            : base(comBuffer, device, parameters)
         {
         }
 
@@ -105,8 +105,8 @@ namespace ixsaTra.Process
                 case tInstruction.INST_CHECKSUM_BOOTMINI:
                     return Once(() => Value(welreTia.UPDATER_CMD_BOOTEXT_CHECKSUM, sub, Hex(op, 2), () => new GestProgInvalidBootMiniCRCException(), null));
                 case tInstruction.INST_OPTION:
-                    return Once(() => Value(welreTia.UPDATER_CMD_OPTION, sub, op == String.Empty ? fDeviceDecr.ValidOption.ToString("X4") : Hex(op, 2), null,
-                        v => fDeviceDecr.SoftOption = Convert.ToInt32(v, 16)));
+                    return Once(() => Value(welreTia.UPDATER_CMD_OPTION, sub, op == String.Empty ? fDevice.ValidOption.ToString("X4") : Hex(op, 2), null,
+                        v => fDevice.SoftOption = Convert.ToInt32(v, 16)));
                 case tInstruction.INST_DETECTEDOPTIONS:
                     return Once(() => DetectedOptions(sub, op));
                 case tInstruction.INST_VALIDATE:
@@ -148,7 +148,7 @@ namespace ixsaTra.Process
                 SendCommand(new awIntelHexCmd(welreTia.UPDATER_CMD_ACK_SYNC, 0, NO_DATA, 0));
                 // Every node hears the broadcast: their answers are all taken in, so none comes
                 // late to the next command.
-                InitReceiveCmd(fDeviceDecr.Nodes.Count);
+                InitReceiveCmd(fDevice.Nodes.Count);
                 WaitReplies(fParameters.BootLoaderTimeout);
                 if (CountCmdType(welreTia.UPDATER_CMD_ACK_SYNC) > 0)
                 {
@@ -169,7 +169,7 @@ namespace ixsaTra.Process
 
         private IEnumerable<bool> Ping(tSubInstruction sub, string op)
         {
-            NodeList nodes = fDeviceDecr.Nodes;
+            NodeList nodes = fDevice.Nodes;
             switch (sub)
             {
                 case tSubInstruction.SUBINST_EQUAL:
@@ -222,7 +222,7 @@ namespace ixsaTra.Process
 
         private bool Select(tSubInstruction sub, string op)
         {
-            NodeList nodes = fDeviceDecr.Nodes;
+            NodeList nodes = fDevice.Nodes;
             if (sub == tSubInstruction.SUBINST_NODE)
             {
                 if (op == Instruction.OPERAND_ALL)
@@ -252,9 +252,9 @@ namespace ixsaTra.Process
                 if (values == null || values.Count == 0)
                     return false;
                 devType = Convert.ToInt32(values[0], 16);
-                if (!fDeviceDecr.IsDeviceCompatible(devType))
+                if (!fDevice.IsDeviceCompatible(devType))
                     throw new GestProgNotSupportedDeviceException();
-                fDeviceDecr.LoadDeviceInfo(devType);
+                fDevice.LoadDeviceInfo(devType);
                 return true;
             }
             if (sub == tSubInstruction.SUBINST_QUERY)
@@ -267,11 +267,11 @@ namespace ixsaTra.Process
             {
                 devType = Convert.ToInt32(op);
             }
-            if (!fDeviceDecr.IsDeviceCompatible(devType))
+            if (!fDevice.IsDeviceCompatible(devType))
                 throw new GestProgNotSupportedDeviceException();
             if (!Action(welreTia.UPDATER_CMD_DEV, 0, Bytes(devType.ToString("X4")), () => new GestProgSetDeviceNotAllowedException()))
                 return false;
-            fDeviceDecr.LoadDeviceInfo(devType);
+            fDevice.LoadDeviceInfo(devType);
             return true;
         }
 
@@ -279,18 +279,18 @@ namespace ixsaTra.Process
         {
             if (sub == tSubInstruction.SUBINST_IGNORE)
             {
-                fDeviceDecr.ForceValidId();
+                fDevice.ForceValidId();
                 return true;
             }
             List<string> values = Query(welreTia.UPDATER_CMD_ID);
             if (values == null || values.Count == 0)
                 return false;
-            fDeviceDecr.DeviceID = values[0];
+            fDevice.DeviceID = values[0];
             if (OnDeviceId != null)
                 OnDeviceId(values[0]);
             if (values[0] == String.Empty)
                 throw new GestProgInvalidIDException();
-            if (fDeviceDecr.BlackListedID)
+            if (fDevice.BlackListedID)
                 throw new GestProgBlackListedIDException();
             return sub == tSubInstruction.SUBINST_GET || Compare(sub, values, op.ToUpperInvariant(), null);
         }
@@ -300,11 +300,11 @@ namespace ixsaTra.Process
             List<string> values = Query(welreTia.UPDATER_CMD_DETECTED_OPTIONS);
             if (values == null || values.Count == 0)
                 return false;
-            fDeviceDecr.HardOption = Convert.ToInt32(values[0], 16);
+            fDevice.HardOption = Convert.ToInt32(values[0], 16);
             if (sub == tSubInstruction.SUBINST_GET)
                 return true;
             int mask = Convert.ToInt32(op, 16);
-            return sub == tSubInstruction.SUBINST_ISSET ? (fDeviceDecr.HardOption & mask) == mask : (fDeviceDecr.HardOption & mask) == 0;
+            return sub == tSubInstruction.SUBINST_ISSET ? (fDevice.HardOption & mask) == mask : (fDevice.HardOption & mask) == 0;
         }
 
         private IEnumerable<bool> Go(tSubInstruction sub, string op)
@@ -324,7 +324,7 @@ namespace ixsaTra.Process
 
         private bool Multicast(tSubInstruction sub, string op)
         {
-            List<Node> selected = fDeviceDecr.Nodes.FindAll(n => n.Selected);
+            List<Node> selected = fDevice.Nodes.FindAll(n => n.Selected);
             if (sub == tSubInstruction.SUBINST_MULTI_BUILD)
             {
                 fMulticastBuilt = true;
@@ -493,7 +493,7 @@ namespace ixsaTra.Process
         {
             Drain();
             SendCommand(cmd);
-            InitReceiveCmd(GetMsgDestAddr() < awNodeMsg.awNodeLayer.MULTICAST_ADDRESS ? 1 : fDeviceDecr.Nodes.GetNbSelectedNode());
+            InitReceiveCmd(GetMsgDestAddr() < awNodeMsg.awNodeLayer.MULTICAST_ADDRESS ? 1 : fDevice.Nodes.GetNbSelectedNode());
             while (!ReceiveCmd()) { }
             return CheckReplies(expected, nack);
         }
@@ -522,9 +522,9 @@ namespace ixsaTra.Process
         /// </summary>
         private void SelectDest()
         {
-            int nbSelected = fDeviceDecr.Nodes.GetNbSelectedNode();
+            int nbSelected = fDevice.Nodes.GetNbSelectedNode();
             if (nbSelected == 1)
-                SelectMsgDestAddr(fDeviceDecr.Nodes.GetSelectedNode().Address);
+                SelectMsgDestAddr(fDevice.Nodes.GetSelectedNode().Address);
             else if (fMulticastBuilt)
                 SelectMsgDestMulticast(nbSelected);
             else
@@ -558,7 +558,7 @@ namespace ixsaTra.Process
         #region Operands
         private string VersionHex(string op)
         {
-            return op == String.Empty ? fDeviceDecr.UpdateVersion.GetHexStrVersion() : new awVersion(op).GetHexStrVersion();
+            return op == String.Empty ? fDevice.UpdateVersion.GetHexStrVersion() : new awVersion(op).GetHexStrVersion();
         }
 
         private static string DecimalHex(string op, int size)

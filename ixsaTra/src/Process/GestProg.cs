@@ -197,7 +197,7 @@ namespace ixsaTra.Process
         private UniversalTimer fCmdTimer;
 
         protected UpdaterComInterface fComBuffer;
-        protected Device fDeviceDecr;
+        protected Device fDevice;
         protected GestProgParameters fParameters;
 
         public string CurrentPath
@@ -225,11 +225,11 @@ namespace ixsaTra.Process
         }
 
 
-		public GestProg(UpdaterComInterface comBuffer, Device deviceDecr, GestProgParameters parameters)
+		public GestProg(UpdaterComInterface comBuffer, Device device, GestProgParameters parameters)
         {
             fComBuffer = comBuffer;
 
-            fDeviceDecr = deviceDecr;
+            fDevice = device;
             
             fParameters = parameters;
             
@@ -257,7 +257,7 @@ namespace ixsaTra.Process
 
         protected void InitReceiveCmd()
         {
-            fCmdNbNode = fDeviceDecr.Nodes.GetNbSelectedNode();
+            fCmdNbNode = fDevice.Nodes.GetNbSelectedNode();
             fRcvCommandList.Clear();
             fCmdTimer.ResetTime();
         }
