@@ -201,7 +201,7 @@ namespace UpdaterNORRORIO
                 scriptProcessor.OnLogInfos += LogInfo;
                 scriptProcessor.OnExtProcessProgress += progressInfo => UpdateProgress(progressInfo.Percentage);
                 scriptProcessor.OnScriptProgress += percentage => { if (OnScriptProgress != null) OnScriptProgress(this, percentage); };
-                scriptProcessor.Init(Path.GetFullPath(fProductInfo.MainScripFile), fProductInfo.MainSection);
+                scriptProcessor.Init(Path.GetFullPath(fProductInfo.MainScriptFile), fProductInfo.MainSection);
 
                 while (!scriptProcessor.IsFinished() && !fStopRequest)
                 {

@@ -151,7 +151,7 @@ public class IxsaTraTests
         var version2 = new VersionInfo();
         version2.LoadFromXml(Path.Combine(dir, "Version.xml"));
 
-        Assert.Equal(("MainScript.xml", "MAIN", 1, "127.0.0.1"), (product2.MainScripFile, product2.MainSection, product2.DeviceComSettings[0].NodeAddr, product2.DeviceComSettings[0].RemoteIPStr));
+        Assert.Equal(("MainScript.xml", "MAIN", 1, "127.0.0.1"), (product2.MainScriptFile, product2.MainSection, product2.DeviceComSettings[0].NodeAddr, product2.DeviceComSettings[0].RemoteIPStr));
         Assert.Equal(new[] { 16, 17 }, device2.Nodes.Select(n => n.Address));
         Assert.Equal(2, device2.Nodes.GetComponentById("IOCPU").Number);
         Assert.True(device2.IsDeviceCompatible(2));

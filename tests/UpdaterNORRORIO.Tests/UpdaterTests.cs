@@ -19,7 +19,7 @@ public class UpdaterTests
         using (Helpers.Child standIn = Helpers.StartStandIn(out port))
         using (var updater = new GestProcessInstTests.Updater(port))
         {
-            Exception fatal = updater.Run(Path.Combine(Helpers.OutputDir, updater.Product.MainScripFile));
+            Exception fatal = updater.Run(Path.Combine(Helpers.OutputDir, updater.Product.MainScriptFile));
 
             Assert.Null(fatal);
             string sha = GestProcessInstTests.ImageSha256(Path.Combine(Helpers.OutputDir, "firmware.hex"));

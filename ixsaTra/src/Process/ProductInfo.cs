@@ -34,7 +34,7 @@ namespace ixsaTra.Process
         private String fIDFile;
         private String fDevFile;
         private String fVersionFile;
-        private String fMainScripFile;
+        private String fMainScriptFile;
         private String fMainSection;
 
         private int fTransErrorMax;
@@ -89,10 +89,10 @@ namespace ixsaTra.Process
             set { fVersionFile = value; }
         }
         [XmlAttribute("MainScript_File")]
-        public String MainScripFile
+        public String MainScriptFile
         {
-            get { return fMainScripFile; }
-            set { fMainScripFile = value; }
+            get { return fMainScriptFile; }
+            set { fMainScriptFile = value; }
         }
         [XmlAttribute("MainSection")]
         public String MainSection
@@ -193,7 +193,7 @@ namespace ixsaTra.Process
             fIDFile = "ID.xml";
             fDevFile = "Device.xml";
             fVersionFile = "Version.xml";
-            fMainScripFile = "script.xml";
+            fMainScriptFile = "script.xml";
             fMainSection = "MAIN";
 
             fTransErrorMax = 10;
@@ -242,7 +242,7 @@ namespace ixsaTra.Process
             fIDFile = loaded.fIDFile;
             fDevFile = loaded.fDevFile;
             fVersionFile = loaded.fVersionFile;
-            fMainScripFile = loaded.fMainScripFile;
+            fMainScriptFile = loaded.fMainScriptFile;
             fMainSection = loaded.fMainSection;
             fDeviceComSettings = loaded.fDeviceComSettings;
             fTransErrorMax = loaded.fTransErrorMax;
