@@ -158,12 +158,11 @@ namespace ixsaTra.Global
 
         public void SetVersion(string version)
         {
-            string[] splitVer = null;
             string regexString = @"(\d+)\.(\d+).(\d+)([b]?)";
 
             // Split keeps the captured groups, so "1.02.03b" gives "", "1", "02", "03", "b", "".
             // Text that does not match yields one element and leaves every field unchanged.
-            splitVer = System.Text.RegularExpressions.Regex.Split(version, regexString);
+            string[] splitVer = System.Text.RegularExpressions.Regex.Split(version, regexString);
 
             if (splitVer.Length >= 6)
             {
@@ -185,11 +184,9 @@ namespace ixsaTra.Global
 
         public string GetVersion()
         {
-            string ver = string.Empty;
-
             // Minor and build are padded to two digits, so 1, 2, 3 with beta gives "1.02.03b",
             // which SetVersion reads back.
-            ver = string.Format("{0:D}.{1:D2}.{2:D2}", fMajorVersion, fMinorVersion, fBuildVersion);
+            string ver = string.Format("{0:D}.{1:D2}.{2:D2}", fMajorVersion, fMinorVersion, fBuildVersion);
 
             if (fBeta == true)
             {
@@ -230,10 +227,8 @@ namespace ixsaTra.Global
         
         public string GetHexStrVersion()
         {
-            string hexVersion = string.Empty;
-            
             // For 1, 2, 3 with beta this gives "01020301".
-            hexVersion = this.fMajorVersion.ToString("X2") + this.fMinorVersion.ToString("X2") + this.fBuildVersion.ToString("X2");
+            string hexVersion = this.fMajorVersion.ToString("X2") + this.fMinorVersion.ToString("X2") + this.fBuildVersion.ToString("X2");
             
             if(this.fBeta == true)
             {

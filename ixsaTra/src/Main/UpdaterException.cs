@@ -203,9 +203,7 @@ namespace ixsaTra.Main
 
         public static String GetMessage(System.Exception ex)
         {
-            String msg = GetDefineMessage(ex);
-
-            return msg;
+            return GetDefineMessage(ex);
         }
 
 

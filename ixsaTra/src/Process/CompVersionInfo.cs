@@ -64,9 +64,7 @@ namespace ixsaTra.Process
         /// </summary>
         public CompVersionInfo Clone()
         {
-            CompVersionInfo compVersionInfo = (CompVersionInfo)MemberwiseClone();
-
-            return compVersionInfo;
+            return (CompVersionInfo)MemberwiseClone();
         }
     }
 }

@@ -106,11 +106,11 @@ namespace ixsaTra.Process
             fOption = 0x00000000;
         }
 
-        public DeviceIDInfo(String id, Boolean blaclisted, Int32 option)
+        public DeviceIDInfo(String id, Boolean blacklisted, Int32 option)
             : this()
         {
             fDeviceID = id;
-            fBlackListed = blaclisted;
+            fBlackListed = blacklisted;
             fOption = option;
         }
 

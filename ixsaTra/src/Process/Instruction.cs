@@ -201,8 +201,7 @@ namespace ixsaTra.Process
 
             if (splitStr.Length > 1)
             {
-                instStr = splitStr[1];
-                instStr = instStr.Trim();
+                instStr = splitStr[1].Trim();
                 foreach (InstCodeStr str2 in InstCode2StrList)
                 {
                     if (str2.Str == instStr)
