@@ -1,3 +1,5 @@
+using System.ComponentModel;
+
 namespace ComDriver
 {
     /// <summary>
@@ -25,5 +27,34 @@ namespace ComDriver
 
         [System.ComponentModel.Description("Auto detect")]
         AutoDetect = 6
+    }
+
+    /// <summary>
+    /// Universal Port protocol list item. Describes protocols in a .NET enum friendly way.
+    /// </summary>
+    public class UniversalPortProtocolListItem
+    {
+        public readonly UniversalPortProtocol Protocol;
+
+        #region OVERRIDES
+
+        public override string ToString()
+        {
+            // Protocol must be a named member, or GetField returns null. A member's Description is
+            // shown, or its name when it has none.
+            DescriptionAttribute[] attributes = (DescriptionAttribute[])typeof(UniversalPortProtocol).GetField(Protocol.ToString()).GetCustomAttributes(typeof(DescriptionAttribute), false);
+            return attributes.Length > 0 ? attributes[0].Description : Protocol.ToString();
+        }
+
+        #endregion
+
+        #region CONSTRUCTORS
+
+        public UniversalPortProtocolListItem(UniversalPortProtocol protocol)
+        {
+            Protocol = protocol;
+        }
+
+        #endregion
     }
 }

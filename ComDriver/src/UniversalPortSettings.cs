@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.IO.Ports;
 using System.Net;
 using System.Xml.Serialization;
@@ -9,35 +8,6 @@ using Handshake = System.IO.Ports.Handshake;
 
 namespace ComDriver
 {
-    /// <summary>
-    /// Universal Port protocol list item. Describes protocols in a .NET enum friendly way.
-    /// </summary>
-    public class UniversalPortProtocolListItem
-    {
-        public readonly UniversalPortProtocol Protocol;
-
-        #region OVERRIDES
-
-        public override string ToString()
-        {
-            // Protocol must be a named member, or GetField returns null. A member's Description is
-            // shown, or its name when it has none.
-            DescriptionAttribute[] attributes = (DescriptionAttribute[])typeof(UniversalPortProtocol).GetField(Protocol.ToString()).GetCustomAttributes(typeof(DescriptionAttribute), false);
-            return attributes.Length > 0 ? attributes[0].Description : Protocol.ToString();
-        }
-
-        #endregion
-
-        #region CONSTRUCTORS
-
-        public UniversalPortProtocolListItem(UniversalPortProtocol protocol)
-        {
-            Protocol = protocol;
-        }
-
-        #endregion
-    }
-
     // Universal port settings.
     [Serializable]
     public class UniversalPortSettings : IUniversalPortSettings
