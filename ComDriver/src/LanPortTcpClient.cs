@@ -16,7 +16,7 @@ namespace ComDriver
     Socket fDeviceSocket;
 
     ILanPortTcpClientSettings fCurrentSettings = new LanPortTcpClientSettings();
-    IPEndPoint fLocalEndPoint;
+    IPEndPoint fRemoteEndPoint;
 
     ILanPortTcpClientSettings fRequestedSettings;
     IPortStatus fStatus = new LanPortTcpClientStatus(LanPortTcpClientStatusFlags.Closed);
@@ -103,7 +103,7 @@ namespace ComDriver
 
       try
       {
-        fLocalEndPoint = new IPEndPoint(fCurrentSettings.RemoteIP, fCurrentSettings.RemotePort);
+        fRemoteEndPoint = new IPEndPoint(fCurrentSettings.RemoteIP, fCurrentSettings.RemotePort);
 
         // Connecting is reported before the socket is created. If creation or BeginConnect throws,
         // handlers then see Closed.
@@ -113,7 +113,7 @@ namespace ComDriver
 
         // The socket itself is the async state, so the callback finishes the connect on the socket
         // that started it.
-        fDeviceSocket.BeginConnect(fLocalEndPoint, AcceptCallback, fDeviceSocket);
+        fDeviceSocket.BeginConnect(fRemoteEndPoint, ConnectCallback, fDeviceSocket);
       }
       catch
       {
@@ -123,7 +123,7 @@ namespace ComDriver
       }
     }
 
-    private void AcceptCallback(IAsyncResult ar)
+    private void ConnectCallback(IAsyncResult ar)
     {
       try
       {
