@@ -36,7 +36,7 @@ namespace ComDriver {
     public IPortStatus Status {
       get {
         // With no port attached, a new closed status is returned instead of null.
-        return (IPortStatus)(fUPort == null ? new PortStatus("Closed", PortState.Disabled) : fUPort.Status);
+        return fUPort == null ? new PortStatus("Closed", PortState.Disabled) : fUPort.Status;
       }
     }
 
@@ -102,7 +102,7 @@ namespace ComDriver {
     /// The port is detached before OnClose fires, so listeners already see Status as closed.
     /// </summary>
     private void OnCloseEvent() {
-      DetatchPort();
+      DetachPort();
       if (OnClose != null) {
         OnClose();
       }
@@ -120,7 +120,7 @@ namespace ComDriver {
           fUPort.Send(data, dataSize, args);
         } catch {
           // A send failure closes the port and runs the close handling here. No exception escapes
-          // Send, and DetatchPort tolerates a port that is already detached.
+          // Send, and DetachPort tolerates a port that is already detached.
           Close();
           OnCloseEvent();
         }
@@ -148,7 +148,7 @@ namespace ComDriver {
     /// <param name="port">Port to be attached.</param>
     private void AttachPort(IPortControl port) {
       // Detach first so the previous port's events stop reaching this object.
-      if (fUPort != null) DetatchPort();
+      if (fUPort != null) DetachPort();
       fUPort = port;
       // A null port, for None or a disallowed protocol, leaves nothing attached.
       if (fUPort == null) return;
@@ -158,9 +158,9 @@ namespace ComDriver {
     }
 
     /// <summary>
-    /// Internal method for detattaching port from the UniversalPort.
+    /// Internal method for detaching port from the UniversalPort.
     /// </summary>
-    private void DetatchPort() {
+    private void DetachPort() {
       if (fUPort == null) return;
       // Unsubscribe with the same method groups that were subscribed. Equal delegates are removed.
       fUPort.OnReceive -= OnReceiveEvent;
