@@ -74,28 +74,28 @@ namespace ComDriver {
       fCurrentSettings = (ILanPortUdpSettings)fRequestedSettings.Clone();
       try {
 
-        IPHostEntry ipHostInfo = Dns.GetHostEntry(Dns.GetHostName());
+        // The result is not used: a host name that does not resolve lands in the catch below.
+        Dns.GetHostEntry(Dns.GetHostName());
 
-        fLocalEndPoint = new IPEndPoint(fCurrentSettings.LocalInterface, (int)fCurrentSettings.LocalPort);
+        fLocalEndPoint = new IPEndPoint(fCurrentSettings.LocalInterface, fCurrentSettings.LocalPort);
         // The receive endpoint starts as Any with the remote port. EndReceiveFrom overwrites it
         // with the actual sender, so receiving is not limited to RemoteIP.
-        fRemoteEndPointRx = new IPEndPoint(IPAddress.Any, (int)fCurrentSettings.RemotePort);
-        fRemoteEndPointTx = new IPEndPoint(fCurrentSettings.RemoteIP, (int)fCurrentSettings.RemotePort);
+        fRemoteEndPointRx = new IPEndPoint(IPAddress.Any, fCurrentSettings.RemotePort);
+        fRemoteEndPointTx = new IPEndPoint(fCurrentSettings.RemoteIP, fCurrentSettings.RemotePort);
 
         // A socket left by an earlier Open is released first.
         if (fDeviceSocket != null) fDeviceSocket.Close();
         // The socket is IPv4 only. A failure to bind to the local interface is caught below and
         // reported as Closed.
         fDeviceSocket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-        EndPoint tempEndPoint = (EndPoint)fRemoteEndPointRx;
+        EndPoint tempEndPoint = fRemoteEndPointRx;
 
         fDeviceSocket.Bind(fLocalEndPoint);
 
         StateObject state = new StateObject();
         state.workSocket = fDeviceSocket;
-        // Receives read up to 1500 bytes at offset 0, so state.buffer must hold at least 1500
-        // bytes.
-        fDeviceSocket.BeginReceiveFrom(state.buffer, 0, 1500, 0, ref tempEndPoint, new AsyncCallback(ReadCallback), state);
+        // Receives read up to StateObject.BufferSize bytes at offset 0, the whole of state.buffer.
+        fDeviceSocket.BeginReceiveFrom(state.buffer, 0, StateObject.BufferSize, 0, ref tempEndPoint, new AsyncCallback(ReadCallback), state);
 
         NotifyStatusChange(LanPortUdpStatusFlags.Open);
 
@@ -176,7 +176,7 @@ namespace ComDriver {
       int recvBytesNb = 0;
 
       if (client == null) return false;
-      EndPoint RemoteClient = (EndPoint)fRemoteEndPointRx;
+      EndPoint RemoteClient = fRemoteEndPointRx;
       bool received = false;
       try {
         recvBytesNb = client.EndReceiveFrom(ar, ref RemoteClient);
@@ -193,7 +193,7 @@ namespace ComDriver {
         // receive overwrites it after the handlers return, so copy the data if it must be kept.
         if (recvBytesNb > 0) OnReceiveEvent(state.buffer, recvBytesNb, null);
         // Prepare next request.
-        client.BeginReceiveFrom(state.buffer, 0, 1500, 0, ref RemoteClient, new AsyncCallback(ReadCallback), state);
+        client.BeginReceiveFrom(state.buffer, 0, StateObject.BufferSize, 0, ref RemoteClient, new AsyncCallback(ReadCallback), state);
         return true;
       }
       return false;
