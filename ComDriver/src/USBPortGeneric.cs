@@ -1180,9 +1180,8 @@ namespace ComDriver
         /// </summary>
         private void BackgroundReceiveDataThread()
         {
-            // The buffer size equals MaxBytesToReceivePerThreadLoop. A larger per-loop maximum
-            // would overrun this array.
-            byte[] localBuffer = new byte[4096];
+            // Each read fills at most the whole buffer.
+            byte[] localBuffer = new byte[MaxBytesToReceivePerThreadLoop];
 
             try
             {
@@ -1199,7 +1198,7 @@ namespace ComDriver
 						{					
 							// With timeout -1 the Read blocks until data arrives or fails. Close
 							// relies on Abort to end this thread rather than on the stop flag.
-							ErrorCode ec = ReadDataEP.Read(localBuffer, 0, (Int32)MaxBytesToReceivePerThreadLoop, MaxTimeAllowForThreadToReceive, out iLen);
+							ErrorCode ec = ReadDataEP.Read(localBuffer, 0, MaxBytesToReceivePerThreadLoop, MaxTimeAllowForThreadToReceive, out iLen);
 
 							switch (ec)
 							{
@@ -1256,7 +1255,7 @@ namespace ComDriver
         /// </summary>
         private void BackgroundReceiveRequestThread()
         {
-            byte[] localBuffer = new byte[4096];
+            byte[] localBuffer = new byte[MaxBytesToReceivePerThreadLoop];
 
             try
             {
@@ -1273,7 +1272,7 @@ namespace ComDriver
 						{					
 							// The request thread blocks the same way as the data thread and ends
 							// only by abort or an error code.
-							ErrorCode ec = ReadRequestEP.Read(localBuffer, 0, (Int32)MaxBytesToReceivePerThreadLoop, MaxTimeAllowForThreadToReceive, out iLen);
+							ErrorCode ec = ReadRequestEP.Read(localBuffer, 0, MaxBytesToReceivePerThreadLoop, MaxTimeAllowForThreadToReceive, out iLen);
 
 							switch (ec)
 							{
