@@ -347,7 +347,7 @@ namespace ComDriver
 		{
 			// Stays 0 when EndReceive throws, so an error is handled like a closed connection.
 			int bytes = 0;
-			bool state = false;
+			bool received = false;
 		    StateObject recObj = (StateObject) ar.AsyncState;
 
 			try
@@ -364,10 +364,10 @@ namespace ComDriver
                 // reused. Subscribers must copy the data before returning.
                 OnReceiveEvent(recObj.buffer, bytes, socket);
                 socket.BeginReceive(recObj.buffer, 0, StateObject.BufferSize, SocketFlags.None, ReadCallback, recObj);
-                state = true;
+                received = true;
 			}
 				
-			return state;
+			return received;
 		}
 
 		private void OnReceiveEvent(byte[] data, int dataSize, object args)

@@ -116,9 +116,9 @@ namespace ComDriver {
     public object Clone() {
       // Start from a default object, then copy each read/write property onto it. All values are
       // ints, bytes or enums, so the copy shares no state with the original.
-      UsbComPortSettings Settings = new UsbComPortSettings();
-      Lib.Utils.ObjectCopier.CopyProperties(this, Settings, true);
-      return Settings;
+      UsbComPortSettings settings = new UsbComPortSettings();
+      Lib.Utils.ObjectCopier.CopyProperties(this, settings, true);
+      return settings;
     }
   }
 }
