@@ -29,7 +29,7 @@ namespace UpdaterNORRORIO
             this.ScriptProgressBar = new System.Windows.Forms.ProgressBar();
             this.StartButton = new System.Windows.Forms.Button();
             this.UpdateStatusStrip = new System.Windows.Forms.StatusStrip();
-            this.VerionStripStatus = new System.Windows.Forms.ToolStripStatusLabel();
+            this.VersionStripStatus = new System.Windows.Forms.ToolStripStatusLabel();
             this.toolStripStatusLabel1 = new System.Windows.Forms.ToolStripStatusLabel();
             this.DeviceIdStripStatus = new System.Windows.Forms.ToolStripStatusLabel();
             this.toolStripStatusLabel2 = new System.Windows.Forms.ToolStripStatusLabel();
@@ -132,7 +132,7 @@ namespace UpdaterNORRORIO
             // UpdateStatusStrip
             // 
             this.UpdateStatusStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.VerionStripStatus,
+            this.VersionStripStatus,
             this.toolStripStatusLabel1,
             this.DeviceIdStripStatus,
             this.toolStripStatusLabel2,
@@ -144,14 +144,14 @@ namespace UpdaterNORRORIO
             this.UpdateStatusStrip.TabIndex = 6;
             this.UpdateStatusStrip.Text = "statusStrip1";
             // 
-            // VerionStripStatus
+            // VersionStripStatus
             // 
-            this.VerionStripStatus.AutoSize = false;
-            this.VerionStripStatus.ForeColor = System.Drawing.SystemColors.ButtonFace;
-            this.VerionStripStatus.Name = "VerionStripStatus";
-            this.VerionStripStatus.Size = new System.Drawing.Size(118, 17);
-            this.VerionStripStatus.Text = "Version :";
-            this.VerionStripStatus.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.VersionStripStatus.AutoSize = false;
+            this.VersionStripStatus.ForeColor = System.Drawing.SystemColors.ButtonFace;
+            this.VersionStripStatus.Name = "VersionStripStatus";
+            this.VersionStripStatus.Size = new System.Drawing.Size(118, 17);
+            this.VersionStripStatus.Text = "Version :";
+            this.VersionStripStatus.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             // 
             // toolStripStatusLabel1
             // 
@@ -232,7 +232,7 @@ namespace UpdaterNORRORIO
         private System.Windows.Forms.ProgressBar ScriptProgressBar;
         private System.Windows.Forms.Button StartButton;
         private System.Windows.Forms.StatusStrip UpdateStatusStrip;
-        private System.Windows.Forms.ToolStripStatusLabel VerionStripStatus;
+        private System.Windows.Forms.ToolStripStatusLabel VersionStripStatus;
         private System.Windows.Forms.ToolStripStatusLabel toolStripStatusLabel1;
         private System.Windows.Forms.ToolStripStatusLabel UpdaterStripStatus;
         private System.Windows.Forms.ToolStripStatusLabel DeviceIdStripStatus;

@@ -298,7 +298,7 @@ namespace UpdaterNORRORIO
         {
             // A copy is kept for the About box, separate from the instance the core passed in.
             fUpdaterVersion = version.Clone();
-            VerionStripStatus.Text = string.Format("{0} {1}", Resources.VersionLabel, version.GetVersion());
+            VersionStripStatus.Text = string.Format("{0} {1}", Resources.VersionLabel, version.GetVersion());
         }
 
         private void SetDeviceID(string deviceId)
