@@ -169,8 +169,7 @@ namespace UpdaterNORRORIO
         /// </summary>
         private void WriteMessageException(Exception ex)
         {
-            string errorMessage = string.Empty;
-            errorMessage = ixsaTra.Main.UpdaterException.GetMessage(ex);
+            string errorMessage = ixsaTra.Main.UpdaterException.GetMessage(ex);
             if (errorMessage == string.Empty)
             {
                 errorMessage = UpdaterNORRORIOException.GetMessage(ex);
@@ -432,7 +431,7 @@ namespace UpdaterNORRORIO
             // holds its own copy, separate from the one the dialog keeps.
             SetupDeviceForm.ComSettings = UpdateProcess.DevicePortSettings;
             SetupDeviceForm.ShowDialog();
-            UpdateProcess.DevicePortSettings = (ComDriver.UniversalPortSettings)((ICloneable)SetupDeviceForm.ComSettings).Clone();
+            UpdateProcess.DevicePortSettings = (ComDriver.UniversalPortSettings)SetupDeviceForm.ComSettings.Clone();
         }
 
         private int DeviceNumQueryHandler(object sender)

@@ -33,9 +33,8 @@ namespace UpdaterNORRORIO
 			{
 				// The panel keeps its own clone, so later edits never touch the caller's object.
 				// The getter hands out that internal instance, which
-				// GetPortSettingsFromUserControls then updates. The value must implement
-				// ICloneable, or the cast throws.
-				fCurSettings = (ComDriver.IUniversalPortSettings)((ICloneable)value).Clone();
+				// GetPortSettingsFromUserControls then updates.
+				fCurSettings = (ComDriver.IUniversalPortSettings)value.Clone();
 				DisplayPortSettings();
 			}
 		}

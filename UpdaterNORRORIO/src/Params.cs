@@ -142,7 +142,7 @@ namespace UpdaterNORRORIO
             // The file is deserialized into a separate instance and its fields copied over, so
             // this object is only changed once the whole file has loaded; a deserialization error
             // leaves the current values intact.
-            Params p = (Params)XMLSerDes<Params>.Load(filename, XMLFileType.Document);
+            Params p = XMLSerDes<Params>.Load(filename, XMLFileType.Document);
             fLogsFileName = p.fLogsFileName;
             fProductFileName = p.fProductFileName;
             fProcessSleepTimeout = p.fProcessSleepTimeout;

@@ -46,7 +46,7 @@ namespace UpdaterNORRORIO
 
         public awVarCom(UniversalPortSettings deviceComSettings) : this ()
         {
-            fDeviceCom.Settings = (IUniversalPortSettings)deviceComSettings;
+            fDeviceCom.Settings = deviceComSettings;
         }
 
         public void UpdateReboot(int timeout, int nbRetry)
