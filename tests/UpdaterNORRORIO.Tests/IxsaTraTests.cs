@@ -176,7 +176,7 @@ public class IxsaTraTests
         device.LoadFromXml(Path.Combine(Helpers.OutputDir, "Device.xml"));
         NodeList nodes = device.Nodes;
 
-        nodes.SelectedAllNodes();
+        nodes.SelectAllNodes();
         nodes.SelectComponent("CPU");
         Assert.True(nodes.GetComponentById("CPU").Selected);
         nodes.SelectOneNode("IO");

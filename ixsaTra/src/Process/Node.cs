@@ -215,7 +215,7 @@ namespace ixsaTra.Process
             }
         }
 
-        public void SelectedAllNodes()
+        public void SelectAllNodes()
         {
             foreach (Node node in this)
             {
